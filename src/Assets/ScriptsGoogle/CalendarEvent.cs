@@ -1,0 +1,49 @@
+using System;
+using Google.Apis.Calendar.v3.Data;
+using UnityEngine;
+using DateTime = System.DateTime;
+
+public class CalendarEvent : MonoBehaviour
+{
+    public EventData eventData;
+    public static EventData NewEvent(string id, string summary, string description, string colorid, string startDate, DateTime? startDateTime, string endDate, DateTime? endDateTime, Google.Apis.Calendar.v3.Data.Event.CreatorData creator, DateTime? created, string link, string discordLink)
+    {
+        DateTime start;
+        DateTime end;
+        if (startDateTime == null)
+        {
+            start = CalendarManager.Calendar.ConvertToDateTime(startDate);
+        }
+        else
+        {
+            start = startDateTime.Value;
+        }
+
+        if (endDateTime == null)
+        {
+            end = CalendarManager.Calendar.ConvertToDateTime(endDate);
+        }
+        else
+        {
+            end = endDateTime.Value;
+        }
+
+        if (creator.DisplayName == null) creator.DisplayName = creator.Email.Remove(creator.Email.LastIndexOf("@"));
+        return new EventData() { id = id, summary = summary, description = description, colorid = colorid, start = start, end = end, creator = creator, created = created, hasTime = startDateTime != null, link = link, discordLink = discordLink };
+    }
+}
+public class EventData
+{
+    public string id;
+    public string summary;
+    public string description;
+    public string colorid;
+    public DateTime start;
+    public DateTime end;
+    public Google.Apis.Calendar.v3.Data.Event.CreatorData creator;
+    public DateTime? created;
+    public bool hasTime;
+    public bool isDone;
+    public string link;
+    public string discordLink;
+}

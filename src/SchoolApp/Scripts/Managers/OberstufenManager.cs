@@ -1,0 +1,95 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class OberstufenManager : MonoBehaviour
+{
+    [Header("LK1")]
+    public Toggle tg_mathe;
+    public Toggle tg_deutsch;
+    
+
+    [Header("LK2")]
+    public Toggle tg_english;
+    public Toggle tg_physik;
+    public Toggle tg_bio;
+    public Toggle tg_geschichte;
+
+    [Header("Abwählbar")]
+    
+    public Toggle tg_fremdsprache;
+
+    public Toggle tg_englisch_abwählbar;
+
+    public Toggle tg_physik_abwählbar;
+
+    public Toggle tg_chemie_abwählbar;
+
+    public Toggle tg_bio_abwählbar;
+
+    private bool is_fremdsprache = true;
+    private bool is_englisch_as_gk = true;
+
+    [Header("Musik/Kunst")]
+    public Toggle tg_musik;
+
+    public Toggle tg_kunst;
+
+    private bool is_musik = true;
+    private bool is_kunst = true;
+
+    [Header("Ersatz - Info")]
+    public Toggle tg_geo_info;
+
+    public Toggle tg_grw_info;
+
+    private bool is_grw = true;
+    private bool is_geo = true;
+
+    [Header("Ersatz - Astro")]
+    public Toggle tg_geo_astro;
+
+    public Toggle tg_physik_astro;
+
+    public Toggle tg_bio_astro;
+
+    public Toggle tg_chemie_astro;
+
+    private bool is_grw_info = true;
+    private bool is_geo_info = true;
+
+    public Toggle tg_grw_astro;
+
+    private bool is_info;
+    private bool is_astro;
+
+    [Header("Ersatz - Sprache")]
+    public Toggle tg_geo_sprachen;
+
+    public Toggle tg_grw_sprachen;
+
+    private bool is_bio_as_gk = true;
+    private bool is_physik_as_gk = true;
+    private bool is_chemie = true;
+
+    [Header("Profil")]
+    public Toggle tg_nawi;
+
+    public Toggle tg_gewi;
+
+    public Toggle tg_kuepro;
+
+    [Header("2. Fremdsprache")]
+    public Toggle tg_franzoesisch2;
+
+    public Toggle tg_russisch2;
+
+    public Toggle tg_latein2;
+
+
+
+    [Header("Screens")]
+    public GameObject screen_ersatz_sprache;
+    public GameObject screen_schaubild_ende;
+    public GameObject screen_profil;
+
+}
