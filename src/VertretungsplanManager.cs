@@ -82,7 +82,7 @@ public class VertretungsplanManager : MonoBehaviour
         {
             using (WebClient client = new WebClient())
             {
-                client.DownloadFile(url, path);
+                client.DownloadFile(QuaroLia.Server(url), path);
             }
         }
         catch (Exception ex)

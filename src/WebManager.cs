@@ -79,7 +79,7 @@ public class WebManager : MonoBehaviour
         return await new HttpRequest(url, false, false).PostRequest(new ErrorReport(data, AccountManager.settings).ToJson());
     }
 
-    public static async Task<(HttpRequest, string)> GetString(string url)
+    public static async Task<(HttpRequest response, string value)> GetString(string url)
     {
         if(!ExceptionHandler.InternetAvailability())
         {
@@ -183,7 +183,7 @@ public class HttpRequest
 
     public HttpRequest(string url = null, bool visible = true, bool showException = true)
     {
-        httpUrl = url;
+        httpUrl = QuaroLia.Server(url);
         backgroundprocessVisible = visible;
         showExceptionScreen = showException;
     }

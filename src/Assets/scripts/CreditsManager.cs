@@ -17,7 +17,7 @@ public class CreditsManager : MonoBehaviour
                 return;
         }
 
-        var output = response.text.Replace("<sm>", "<smallcaps>").Replace("</sm>", "</smallcaps>")
+        var output = response.value.Replace("<sm>", "<smallcaps>").Replace("</sm>", "</smallcaps>")
             .Replace("<uc>", "<uppercase>").Replace("</uc>", "</uppercase>")
             .Replace("<title>", "<b><smallcaps><size=50>").Replace("</title>", "</b></smallcaps></size>")
             .Replace("<sub:>", "<b><cspace=-2><size=28>").Replace("</sub:>", "</b></cspace></size>");

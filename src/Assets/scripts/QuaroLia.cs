@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
@@ -8,6 +9,15 @@ public class QuaroLia
     public static readonly string ServerLink = "discord://discord.com/channels/100000000000000000";
     public static readonly string websiteUrl = "https://quarolia.example/";
     public static readonly string githubUrl = "https://github.com/QuaroLia/";
+    public static readonly string discordWebhookUrl = "https://discord.com/api/webhooks/100000000000000030/webhook-token";
+
+    public static string Server(string url)
+    {
+        string server = Environment.GetEnvironmentVariable("SCHOOLAPP_SERVER");
+        if (string.IsNullOrEmpty(server) || url == null)
+            return url;
+        return server.TrimEnd('/') + new Uri(url).PathAndQuery;
+    }
 
     public static void OpenQuaroLia()
     {

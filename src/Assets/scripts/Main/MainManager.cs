@@ -13,6 +13,7 @@ using static WebManager;
 using static LoadingHandler;
 using static ExceptionHandler;
 using Random = System.Random;
+using Version = UpdateManager.Version;
 
 public class MainManager : MonoBehaviour
 {
@@ -189,26 +190,26 @@ public class MainManager : MonoBehaviour
         if (version_source.difference != Version.Difference.older)
             return;
 
-        if (version_source.elements < Version.Elements.patch)
+        if (version_source.elements < Version.Elements.build)
         {
             var popUp = new PopUpData(
                 title: LanguageManager.SetText("Update verfügbar", "Update available"),
-                message:LanguageManager.SetText("Gute Nachrichten! Eine neue Version von SchoolApp mit coolen neuen Funktionen und Fixes ist verfügbar. Du musst SchoolApp aktualisieren, um sie weiter zu benutzen",
+                description:LanguageManager.SetText("Gute Nachrichten! Eine neue Version von SchoolApp mit coolen neuen Funktionen und Fixes ist verfügbar. Du musst SchoolApp aktualisieren, um sie weiter zu benutzen",
                 "Good news! A new version of SchoolApp and many awesome new features and fixes is available. In order to use SchoolApp you need to update it"),
-                type: PopUpData.Type.blue,
-                actionProceed: LanguageManager.SetText("Aktualisieren", "Update"),
-                actionOfProceed: async () => { await UpdateManager.DownloadUpdates(); });
+                color: PopUpData.Type.blue,
+                btLeft: LanguageManager.SetText("Aktualisieren", "Update"),
+                actionLeft: async () => { await UpdateManager.DownloadUpdates(); });
             ExceptionHandler.ShowPopUp(popUp);
         }
         else
         {
             var popUp_2 = new PopUpData(title: LanguageManager.SetText("Update verfügbar", "Update available"),
-                message: LanguageManager.SetText("Hey, hast du in letzter Zeit nervende Bugs oder Probleme gehabt? Wir haben gerade ein paar Fixes gemacht um diesen hoffentlich ein Ende zu setzen!\nDu musst SchoolApp nicht dringend updaten, aber wir empfehlen dir immer auf dem neuesten Stand zu bleiben, sodass du nichts verpasst.",
+                description: LanguageManager.SetText("Hey, hast du in letzter Zeit nervende Bugs oder Probleme gehabt? Wir haben gerade ein paar Fixes gemacht um diesen hoffentlich ein Ende zu setzen!\nDu musst SchoolApp nicht dringend updaten, aber wir empfehlen dir immer auf dem neuesten Stand zu bleiben, sodass du nichts verpasst.",
                 "Hey, have you experienced some weird bugs and issues in the past? Well, we just made some fixes to hopefully put an end to all the trouble!\nYou don't necessarily need to update SchoolApp, but we strongly encourage you to stay up to date with the latest stable version so you don't miss out on anything."),
-                type: PopUpData.Type.blue,
-                actionProceed: LanguageManager.SetText("Aktualisieren", "Update"),
-                actionOfProceed: async () => { await UpdateManager.DownloadUpdates(); },
-                canUnsubscribe: true,
+                color: PopUpData.Type.blue,
+                btLeft: LanguageManager.SetText("Aktualisieren", "Update"),
+                actionLeft: async () => { await UpdateManager.DownloadUpdates(); },
+                showRight: true,
                 LanguageManager.SetText("Ignorieren", "Ignore"));
             ExceptionHandler.ShowPopUp(popUp_2);
         }
@@ -218,12 +219,12 @@ public class MainManager : MonoBehaviour
     {
         var popUp = new PopUpData(
             title: LanguageManager.SetText("Update erzwingen", "Force Update"),
-            message: LanguageManager.SetText("SchoolApp wird die neueste Version installieren, egal ob diese mit der jetztigen übereinstimmt. Du solltest diese Aktion nur nach Absprache mit einem Entwickler ausführen!",
+            description: LanguageManager.SetText("SchoolApp wird die neueste Version installieren, egal ob diese mit der jetztigen übereinstimmt. Du solltest diese Aktion nur nach Absprache mit einem Entwickler ausführen!",
             "SchoolApp will install its latest version, regardless of already being up to date. You should only execute this action in consultation with a developer!"),
-            type: PopUpData.Type.blue,
-            actionProceed: LanguageManager.SetText("Aktualisieren", "Update"),
-            actionOfProceed: async () => { await UpdateManager.DownloadUpdates(); },
-            canUnsubscribe: true,
+            color: PopUpData.Type.blue,
+            btLeft: LanguageManager.SetText("Aktualisieren", "Update"),
+            actionLeft: async () => { await UpdateManager.DownloadUpdates(); },
+            showRight: true,
             LanguageManager.SetText("Abbrechen", "Cancel"));
         ExceptionHandler.ShowPopUp(popUp);
     }
@@ -255,10 +256,10 @@ public class MainManager : MonoBehaviour
                 settings.userdata.permissionState = PermissionState.basic;
                 Settings.Save(Settings.Type.userdata, false);
                 var popUp = new PopUpData(title: LanguageManager.SetText("Verbindung fehlgeschlagen", "Connection failed"),
-                    message: LanguageManager.SetText("Deine Einstellungen konnten nicht geladen werden.\nÜberprüfe deine Internetverbindung und probiere es erneut.",
+                    description: LanguageManager.SetText("Deine Einstellungen konnten nicht geladen werden.\nÜberprüfe deine Internetverbindung und probiere es erneut.",
                     "Your settings could not be loaded.\nCheck your connection to the internet and try again later."),
-                    type: PopUpData.Type.red,
-                    actionProceed: "");
+                    color: PopUpData.Type.red,
+                    details: "");
                 ExceptionHandler.ShowPopUp(popUp);
             }
         }
@@ -353,7 +354,7 @@ public class MainManager : MonoBehaviour
                     return;
                 }
                 var gameObject = Instantiate(informationPopUp.gameObject.transform, canvas.transform).gameObject.GetComponent<PopUp>();
-                gameObject.DisplayInformation(new InformationData(preText, stringList[amount], time : 7));
+                gameObject.DisplayInformation(new InformationData(preText, stringList[amount], _stay : false, _destroy : 7));
             }
 
             await Task.Delay(new Random().Next(60, 120) * 1000);

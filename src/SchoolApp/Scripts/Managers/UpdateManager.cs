@@ -59,7 +59,7 @@ internal class UpdateManager
 
 
     /* scary versioning */
-    public static async Task<(Version.Difference, Version.Elements, Version)> UpdateAvailable()
+    public static async Task<(Version.Difference difference, Version.Elements elements, Version source)> UpdateAvailable()
     {
         HttpRequest data = await new HttpRequest("https://raw.githubusercontent.com/QuaroLia/SchoolApp/Data/version.txt", false, true).GetStringAsync();
         if (!data.status.requestSuccess)
@@ -121,7 +121,7 @@ internal class UpdateManager
 
             using (WebClient client = new WebClient()) //Download von der neusten version
             {
-                await client.DownloadFileTaskAsync(QuaroLia.githubUrl + "SchoolApp/archive/refs/heads/Data.zip", sourcePath);
+                await client.DownloadFileTaskAsync(QuaroLia.Server(QuaroLia.githubUrl + "SchoolApp/archive/refs/heads/Data.zip"), sourcePath);
             }
 
             await DeleteDirectory(copyPath);
