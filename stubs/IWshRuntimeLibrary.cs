@@ -1,5 +1,6 @@
 // Stand-in for IWshRuntimeLibrary (Windows Script Host shortcuts): CreateShortcut returns a shortcut whose
-// Save() writes a small text file at its path naming its target.
+// Save() writes a small text file at its path naming its target. A Windows path is read with '/' for '\', a
+// leading '\' (an empty special folder, as Mono has for Startup) as the working directory.
 using System.IO;
 
 namespace IWshRuntimeLibrary
@@ -34,7 +35,7 @@ namespace IWshRuntimeLibrary
             }
         }
 
-        public object CreateShortcut(string pathLink) => new Shortcut { FullName = pathLink.Replace('\\', Path.DirectorySeparatorChar) };
+        public object CreateShortcut(string pathLink) => new Shortcut { FullName = Path.GetFullPath(pathLink.TrimStart('\\').Replace('\\', Path.DirectorySeparatorChar)) };
     }
 
     public class WshShell : WshShellClass { }
