@@ -52,13 +52,15 @@ public class App
     public readonly string dataPath = Path.Combine(Path.GetTempPath(), "schoolapp-test-" + Guid.NewGuid().ToString("N"), "SchoolApp_Data");
     public Scene scene;
 
-    public App(Action<AccountManager.Settings> saved = null, NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork)
+    public App(Action<AccountManager.Settings> saved = null, NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork, string sameDataPath = null)
     {
+        dataPath = sameDataPath ?? dataPath;
         Environment.SetEnvironmentVariable("SCHOOLAPP_SERVER", TestServer.url);
         Application.dataPath = dataPath;
         Application.version = "1.2.3.4";
         Application.productName = "SchoolApp";
         Application.internetReachability = reachability;
+        UnityEngine.Screen.SetResolution(1920, 1080, false);
         WebManager.client.DefaultRequestHeaders.Remove("token");
         CalculationManager.currentCalculationType = CalculationManager.CalculationTypes.None;
         VertretungsplanManager.vertretungsplanIsLoaded = false;
@@ -75,17 +77,20 @@ public class App
     {
         scene = new Scene();
         Engine.StartScene();
-        Until(ready ?? (a => !a.Main.txt_updateState.text.StartsWith("Searching") && (a.Main.mainMenuScreen.activeSelf || a.Main.welcomeScreen.activeSelf)));
+        Until(ready ?? (a => a.Main.welcomeScreen.activeSelf || System.Linq.Enumerable.Any(a.Settings.toggles_language, t => t.isOn)));
         return this;
     }
 
     /// <summary>Registered settings (id, username) the server knows, then started.</summary>
-    public static App Registered(Action<AccountManager.Settings> saved = null, string username = "Anna", int permission = 0)
+    public static App Registered(Action<AccountManager.Settings> saved = null, string username = "Anna", int permission = 0, NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork)
     {
         string id = Guid.NewGuid().ToString("N");
         new System.Net.Http.HttpClient().GetStringAsync($"{TestServer.url}Request/ModifyUser.php?method=addUser&id={id}&signedup=x&lastonline=x&username={username}&permission={permission}&os=x").Wait();
-        return new App(s => { s.identity.id = id; s.identity.signedUp = "2026_01_01_00_00_00"; s.userdata.username = username; s.userdata.permissionState = (AccountManager.PermissionState)permission; saved?.Invoke(s); });
+        return new App(s => { s.identity.id = id; s.identity.signedUp = "2026_01_01_00_00_00"; s.userdata.username = username; s.userdata.permissionState = (AccountManager.PermissionState)permission; saved?.Invoke(s); }, reachability);
     }
+
+    /// <summary>A second start with the same SchoolApp_Data.</summary>
+    public App Restart() => new App(sameDataPath: dataPath).Start();
 
     public MainManager Main => scene.Script<MainManager>();
     public SettingsManager Settings => scene.Script<SettingsManager>();
