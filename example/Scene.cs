@@ -61,6 +61,7 @@ namespace SchoolApp
                     if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && field.GetValue(script) == null)
                         field.SetValue(script, Reference(field.Name, field.FieldType));
 
+            canvas.GetComponent<VertretungsplanManager>().txt_vertretungsplan_keineänderungen.text = "Keine Änderungen";
             Get("bt_schoolcalendar").tag = "AvailableSoon";
             Get("test_img").AddComponent<global::UI>();
             Wire(canvas.GetComponent<MainManager>(), settings, canvas.GetComponent<CalculationManager>());
@@ -71,6 +72,7 @@ namespace SchoolApp
             if (type == typeof(Sprite)) return new Sprite { name = name };
             if (type == typeof(GameObject)) return Get(name);
             if (!typeof(Component).IsAssignableFrom(type)) return null;
+            if (type == typeof(Transform)) return Get(name).transform;
             return canvas.GetComponent(type) ?? Get(name).GetComponent(type) ?? Get(name).AddComponent(type);
         }
 
@@ -163,7 +165,7 @@ namespace SchoolApp
                 field.onValueChanged.AddListener(_ => calculation.CalculateKoordinateQuadratischeFunktion());
         }
 
-        /// <summary>The newest scene object at PATH (names joined by '/').</summary>
+        /// <summary>The newest scene object at PATH (names joined by '/'; a number is the child at that index).</summary>
         public GameObject Find(string path)
         {
             string[] names = path.Split('/');
@@ -171,7 +173,7 @@ namespace SchoolApp
             {
                 Transform t = g.transform;
                 for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
-                    if (t == null || t.gameObject.name != names[i]) return false;
+                    if (t == null || t.gameObject.name != names[i] && !(int.TryParse(names[i], out int n) && t.parent != null && n < t.parent.childCount && t.parent.GetChild(n) == t)) return false;
                 return true;
             }) ?? throw new ArgumentException("no object " + path);
         }

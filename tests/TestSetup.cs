@@ -49,7 +49,7 @@ public static class TestServer
 /// <summary>SchoolApp started as the example starts it, in its own SchoolApp_Data, against the server stand-in.</summary>
 public class App
 {
-    public readonly string dataPath = Path.Combine(Path.GetTempPath(), "schoolapp-test-" + Guid.NewGuid().ToString("N"), "SchoolApp_Data");
+    public readonly string dataPath = Path.Combine(Path.GetTempPath(), "schoolapp-test-" + Guid.NewGuid().ToString("N"), "SchoolApp", "SchoolApp_Data");
     public Scene scene;
 
     public App(Action<AccountManager.Settings> saved = null, NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork, string sameDataPath = null)

@@ -139,7 +139,7 @@ internal class UpdateManager
             for (int i = 2; Directory.Exists(destinationPath) && i < 100; i++)
                 destinationPath = $"{destinationOriginPath} ({i})";
 
-            File.Move(Path.Combine(copyPath, "SchoolApp-Data"), destinationPath);
+            Directory.Move(Path.Combine(copyPath, "SchoolApp-Data"), destinationPath);
 
             await DeleteDirectory(copyPath);
 
