@@ -37,7 +37,7 @@ public class CalculationManager : MonoBehaviour
     TMP_InputField IF_Kreiszylinder_Mantelfläche, IF_Kreiszylinder_Volumen, IF_Kreiszylinder_Höhe, IF_Kreiszylinder_Oberfläche, IF_Kreiszylinder_Grundfläche, IF_Kreiszylinder_Radius;
 
     [Header("Kreiskegel")]
-    TMP_InputField IF_Kreiskegel_Seitenlänge, IF_Kreiskegel_Radius, IF_Kreiskegel_Oberfläche, IF_Kreiskegel_Volumen, IF_Kreiskegel_Mantelfläche, IF_Kreiskegel_Grundfläche;
+    TMP_InputField IF_Kreiskegel_Seitenlänge, IF_Kreiskegel_Radius, IF_Kreiskegel_Höhe, IF_Kreiskegel_Oberfläche, IF_Kreiskegel_Volumen, IF_Kreiskegel_Mantelfläche, IF_Kreiskegel_Grundfläche;
 
     //Umrechner
     [Header("Umrechner")]
@@ -519,6 +519,21 @@ public class CalculationManager : MonoBehaviour
                 break;
 
             case CalculationTypes.Kreiskegel:
+                currentCalculationType = CalculationTypes.Kreiskegel;
+                builder.screenTitle = LanguageManager.SetText("Kreiskegel", "Cone");
+                builder.spacing = new Vector2(400, 75);
+                builder.columns = 2;
+                builder.SetUpScreen();
+
+                IF_Kreiskegel_Radius = builder.InstantiateInput(/*german*/"<sm><size=30>Radius</size></sm> r", /*english*/ "<sm><size=30>Radius</size></sm> r", 45);
+                IF_Kreiskegel_Höhe = builder.InstantiateInput(/*german*/"<sm><size=30>Höhe</size></sm> h", /*english*/ "<sm><size=30>Height</size></sm> h", 45);
+                IF_Kreiskegel_Seitenlänge = builder.InstantiateInput(/*german*/"<sm><size=30>Seitenlänge</size></sm> s", /*english*/ "<sm><size=30>Slant height</size></sm> s", 45);
+                IF_Kreiskegel_Grundfläche = builder.InstantiateInput(/*german*/"<sm><size=30>Grundfläche</size></sm> Ag", /*english*/ "<sm><size=30>Base surface</size></sm> Ag", 45);
+                IF_Kreiskegel_Mantelfläche = builder.InstantiateInput(/*german*/"<sm><size=30>Mantelfläche</size></sm> Am", /*english*/ "<sm><size=30>Lateral surface</size></sm> Am", 45);
+                IF_Kreiskegel_Oberfläche = builder.InstantiateInput(/*german*/"<sm><size=30>Oberfläche</size></sm> Ao", /*english*/ "<sm><size=30>Surface</size></sm> Ao", 45);
+                IF_Kreiskegel_Volumen = builder.InstantiateInput(/*german*/"<sm><size=30>Volumen</size></sm> V", /*english*/ "<sm><size=30>Volume</size></sm> V", 45);
+
+                ClearIF(KreiskegelInputs());
                 break;
 
             default:
@@ -575,6 +590,10 @@ public class CalculationManager : MonoBehaviour
         else if (currentCalculationType == CalculationTypes.Kreiszylinder)
         {
             ClearIF(KreiszylinderInputs());
+        }
+        else if (currentCalculationType == CalculationTypes.Kreiskegel)
+        {
+            ClearIF(KreiskegelInputs());
         }
     }
 
@@ -883,6 +902,7 @@ public class CalculationManager : MonoBehaviour
 
     public void CalculateKreiszylinder()
     {
+        MarkGivenValues(CalculationTypes.Kreiszylinder, KreiszylinderInputs());
         Kreiszylinder kreiszylinder = new Kreiszylinder
         {
             r = GetValue(IF_Kreiszylinder_Radius),
@@ -905,7 +925,27 @@ public class CalculationManager : MonoBehaviour
 
     void CalculateKreiskegel()
     {
+        MarkGivenValues(CalculationTypes.Kreiskegel, KreiskegelInputs());
+        Kreiskegel kreiskegel = new Kreiskegel
+        {
+            r = GetValue(IF_Kreiskegel_Radius),
+            h = GetValue(IF_Kreiskegel_Höhe),
+            s = GetValue(IF_Kreiskegel_Seitenlänge),
+            V = GetValue(IF_Kreiskegel_Volumen),
+            Ao = GetValue(IF_Kreiskegel_Oberfläche),
+            A = GetValue(IF_Kreiskegel_Grundfläche),
+            Am = GetValue(IF_Kreiskegel_Mantelfläche)
+        };
 
+        Kreiskegel result = kreiskegel.CalculateKreiskegel();
+
+        SetText(IF_Kreiskegel_Radius, result.r);
+        SetText(IF_Kreiskegel_Höhe, result.h);
+        SetText(IF_Kreiskegel_Seitenlänge, result.s);
+        SetText(IF_Kreiskegel_Grundfläche, result.A);
+        SetText(IF_Kreiskegel_Mantelfläche, result.Am);
+        SetText(IF_Kreiskegel_Oberfläche, result.Ao);
+        SetText(IF_Kreiskegel_Volumen, result.V);
     }
 
     public TMP_InputField[] KreisInputs()
@@ -991,7 +1031,13 @@ public class CalculationManager : MonoBehaviour
     public TMP_InputField[] KreiskegelInputs()
     {
         TMP_InputField[] IFs = new TMP_InputField[] {
-            IF_Kreiskegel_Grundfläche
+            IF_Kreiskegel_Radius,
+            IF_Kreiskegel_Höhe,
+            IF_Kreiskegel_Seitenlänge,
+            IF_Kreiskegel_Grundfläche,
+            IF_Kreiskegel_Mantelfläche,
+            IF_Kreiskegel_Oberfläche,
+            IF_Kreiskegel_Volumen
         };
 
         return IFs;

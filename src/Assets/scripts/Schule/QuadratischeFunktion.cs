@@ -48,7 +48,7 @@ class QuadratischeFunktion
 
             if (a.hasValue && b.hasValue && !d.hasValue)
             {
-                d = new Result(b.d / (2 * a.d));
+                d = new Result(-b.d / (2 * a.d));
             }
 
             // e
