@@ -193,7 +193,7 @@ namespace SchoolApp
                 case "click": Click(Find(parts[1])); break;
                 case "type":
                     TMP_InputField typed = Find<TMP_InputField>(parts[1]);
-                    typed.ActivateInputField();
+                    if (!typed.isFocused) { typed.ActivateInputField(); typed.caretPosition = typed.text.Length; }
                     foreach (char c in arg) typed.Type(c);
                     break;
                 case "set": Set(Find(parts[1]), arg); break;

@@ -93,7 +93,7 @@ public static class Calculator
             case "sqrt": case "rt": case "wurzel": case "squareroot": case "root": case "√":
                 if (args.Count == 1) return Math.Sqrt(x);
                 break;
-            case "sq": case "square": case "quad": case "quadtrat": case "quadrat":
+            case "sq": case "square": case "quad": case "quadtrat":
                 if (args.Count == 1) return x * x;
                 break;
         }
