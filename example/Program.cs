@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Threading;
@@ -18,7 +19,7 @@ namespace SchoolApp
             Application.dataPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SchoolApp_Data");
             Application.version = assembly.Version.ToString();
             Application.productName = assembly.Name;
-            Application.internetReachability = NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+            Application.internetReachability = NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback) ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 
             var scene = new Scene();
             Engine.StartScene();

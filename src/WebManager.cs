@@ -408,7 +408,7 @@ public class HttpRequest
                 ExceptionHandler.ShowPopUp(new PopUpData(LanguageManager.SetText("WebRequest fehlgeschalgen", "WebRequest failed"), LanguageManager.SetText("Der Server konnte nicht erreicht werden. Überprüfe deine Internetverbindung und versuche es erneut.", "The server could not be reached. Check your connection to the internet and try again."), PopUpData.Type.red, ""));
             }
 
-            await WebManager.PostErrorReport(new ExceptionData("WebReuest error", "PostRequest()Url: " + httpUrl, ex));
+            DiscordWebhook.SendErrorReport(new ExceptionData("WebReuest error", "PostRequest()Url: " + httpUrl, ex));
 
             return new HttpRequest(false);
         }

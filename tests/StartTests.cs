@@ -94,6 +94,20 @@ public class StartTests
         Debug.LogError("kaputt");
         Assert.Equal("Ein unbekannter Fehler ist aufgetreten", app.PopUp().txt_infoTitle.text);
         Assert.Equal(PopUpData.Type.red, app.PopUp().frame.color);
+        app.Until(a => TestServer.Output.ToString().Contains("\"exceptionmessage\":\"kaputt\""));
+        app.Run("wait 0.5");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(TestServer.Output.ToString(), "\"exceptionmessage\":\"kaputt\""));
+    }
+
+    [Fact]
+    public void AnUnreachableServerLeavesAFirstStartAtTheWelcomeScreen()
+    {
+        App app = new App();
+        Environment.SetEnvironmentVariable("SCHOOLAPP_SERVER", "http://127.0.0.1:1/");
+        app.Start();
+
+        Assert.True(app.Main.welcomeScreen.activeSelf);
+        Assert.Contains(Resources.FindObjectsOfTypeAll<PopUp>(), p => p.txt_infoTitle.text == "WebRequest failed");
     }
 
     [Fact]

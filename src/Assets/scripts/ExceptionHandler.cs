@@ -55,7 +55,7 @@ public class ExceptionHandler : MonoBehaviour
                 "Wir wissen nicht genau was gerade passiert ist, aber eine Fehlermeldung wurde an uns übertragen und versuchen das Problem zu beheben.\nFalls der Fehler weiterhin bestehen sollte, zögere nicht die Entwickler zu kontaktieren und melde das Problem.",
                 "We don't know what just happened but an error  report was sent to us and we try fixing the problem. If the error persists, don't fear contacting developers and reporting your trouble."),
             PopUpData.Type.red,
-            ""));
+            ""), new ExceptionData() { exceptionMessage = condition, exceptionStackTrace = stackTrace });
     }
 
     #region ERROR METHODS
