@@ -128,6 +128,8 @@ public class CalculatorScreenTests
         Assert.Equal("8|-1; 5", T(c.IF_y1QuadrF, c.IF_x2QuadrF));
         app.Run(M + "SetupQuadrFunktionenScreen", "type IF_StreckungQuadrScheitelpunkt -2", "type IF_dQuadr 1", "type IF_eQuadr 8", Calc);
         Assert.Equal("-2|4|6|3|-1|für <b>x < 1</b> m.s.\nfür <b>x > 1</b> m.f.", T(c.IF_StreckungQuadrAllg, c.IF_bQuadr, c.IF_cQuadr, c.IF_Nullstelle1Quadr, c.IF_Nullstelle2Quadr, c.txt_montonieQuadr));
+        app.Run(M + "SetupQuadrFunktionenScreen", "type IF_StreckungQuadrAllg 1", "type IF_bQuadr -2", "type IF_eQuadr -4", Calc);
+        Assert.Equal("-3|1|3|-1|für <b>x < 1</b> m.f.\nfür <b>x > 1</b> m.s.", T(c.IF_cQuadr, c.IF_dQuadr, c.IF_Nullstelle1Quadr, c.IF_Nullstelle2Quadr, c.txt_montonieQuadr));
     }
 
     [Fact]
@@ -148,6 +150,8 @@ public class CalculatorScreenTests
         Assert.Equal("0.05 m/s = 0.18 km/h", Shown());
         app.Run("select IF_Einheiten_links", "set IF_Einheiten_links 1.234", "select slider_digits", "set slider_digits 1");
         Assert.Equal("1.2 m/s = 4.4 km/h", Shown());
+        app.Run("set drop_Einheiten_Kategorien 2", "set drop_Einheit_links 5", "set drop_Einheit_rechts 6", "select IF_Einheiten_links", "set IF_Einheiten_links 250", "set drop_Einheiten_Kategorien 0");
+        Assert.Equal("250 mm = 25 cm", Shown());
     }
 
     [Fact]

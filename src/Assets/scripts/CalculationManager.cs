@@ -1218,6 +1218,7 @@ public class CalculationManager : MonoBehaviour
     public void switchUnitTypeCategory (int drop_value)
     {
         current_unit_type_category = (UnitConverter.UnitCategories)drop_value;
+        (valueFrom, valueTo) = (0, 1);
         ConvertUnits(true, true);
 
         drop_Einheit_links.value = 0;

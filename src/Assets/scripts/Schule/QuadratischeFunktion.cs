@@ -74,13 +74,13 @@ class QuadratischeFunktion
             //Tief
             if (e.hasValue && d.hasValue && a.d > 0)
             {
-                Extrempunkt.Add(Extrema.Tiefpunkt, new Punkt(new Result(-d.d), e));
+                Extrempunkt[Extrema.Tiefpunkt] = new Punkt(new Result(-d.d), e);
             }
 
             //Hoch
             if (e.hasValue && d.hasValue && a.d < 0)
             {
-                Extrempunkt.Add(Extrema.Hochpunkt, new Punkt(new Result(-d.d), e));
+                Extrempunkt[Extrema.Hochpunkt] = new Punkt(new Result(-d.d), e);
             }
         }
         if (!a.hasValue || a.d == 0)
