@@ -140,7 +140,7 @@ public class WebJobsTests
     }
 
     [Theory]
-    [InlineData("2.0.0.0", "Du musst SchoolApp aktualisieren", "Ok")]
+    [InlineData("2.0.0.0", "Du musst SchoolApp aktualisieren", null)]
     [InlineData("1.2.3.9", "Du musst SchoolApp nicht dringend updaten", "Ignorieren")]
     [InlineData("1.2.3.4", null, null)]
     [InlineData("1.0.0.0", null, null)]
@@ -155,7 +155,7 @@ public class WebJobsTests
             Assert.Equal(message != null, popUp != null);
             if (popUp == null) return;
             Assert.Contains(message, popUp.txt_infoMessage.text);
-            Assert.Equal(("Aktualisieren", right), (popUp.txt_buttonLeft.text, popUp.txt_buttonRight.text));
+            Assert.Equal(("Aktualisieren", right), (popUp.txt_buttonLeft.text, popUp.bt_actionRight.gameObject.activeSelf ? popUp.txt_buttonRight.text : null));
         }
         finally { TestServer.Remove("QuaroLia/SchoolApp/Data/version.txt"); }
     }

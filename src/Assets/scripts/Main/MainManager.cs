@@ -198,7 +198,8 @@ public class MainManager : MonoBehaviour
                 "Good news! A new version of SchoolApp and many awesome new features and fixes is available. In order to use SchoolApp you need to update it"),
                 color: PopUpData.Type.blue,
                 btLeft: LanguageManager.SetText("Aktualisieren", "Update"),
-                actionLeft: async () => { await UpdateManager.DownloadUpdates(); });
+                actionLeft: async () => { await UpdateManager.DownloadUpdates(); },
+                showRight: false);
             ExceptionHandler.ShowPopUp(popUp);
         }
         else
