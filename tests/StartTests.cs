@@ -94,9 +94,9 @@ public class StartTests
         Debug.LogError("kaputt");
         Assert.Equal("Ein unbekannter Fehler ist aufgetreten", app.PopUp().txt_infoTitle.text);
         Assert.Equal(PopUpData.Type.red, app.PopUp().frame.color);
-        app.Until(a => TestServer.Output.ToString().Contains("\"exceptionmessage\":\"kaputt\""));
+        app.Until(a => TestServer.Output.Contains("\"exceptionmessage\":\"kaputt\""));
         app.Run("wait 0.5");
-        Assert.Single(System.Text.RegularExpressions.Regex.Matches(TestServer.Output.ToString(), "\"exceptionmessage\":\"kaputt\""));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(TestServer.Output, "\"exceptionmessage\":\"kaputt\""));
     }
 
     [Fact]

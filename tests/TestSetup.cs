@@ -26,7 +26,7 @@ public static class TestServer
         string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Server/bin/Debug/net48/Server.exe"));
         process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {port} \"{folder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
         var listening = new System.Threading.ManualResetEventSlim();
-        process.OutputDataReceived += (s, e) => { lock (Output) Output.AppendLine(e.Data); listening.Set(); };
+        process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); listening.Set(); };
         process.BeginOutputReadLine();
         listening.Wait(20000);
         AppDomain.CurrentDomain.ProcessExit += (s, e) => { process.Kill(); Directory.Delete(folder, true); };
@@ -34,7 +34,8 @@ public static class TestServer
     }
 
     /// <summary>What the server printed: one line a request, POST bodies too.</summary>
-    public static readonly System.Text.StringBuilder Output = new System.Text.StringBuilder();
+    public static string Output { get { lock (output) return output.ToString(); } }
+    static readonly System.Text.StringBuilder output = new System.Text.StringBuilder();
 
     public static void Put(string path, string content)
     {

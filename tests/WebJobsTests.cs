@@ -104,10 +104,10 @@ public class WebJobsTests
     {
         App app = App.Registered().Start();
         WebManager.PostErrorReport(new ExceptionData("Titel", "Nachricht"));
-        app.Until(a => TestServer.Output.ToString().Contains("\"infotitle\":\"Titel\""));
+        app.Until(a => TestServer.Output.Contains("\"infotitle\":\"Titel\""));
 
         new HttpRequest(TestServer.url + "Request/ModifyUser.php?method=getUserByID&id=niemand").GetResponseAsync();
-        app.Until(a => TestServer.Output.ToString().Contains("\"infotitle\":\"WebResponse Error\""));
+        app.Until(a => TestServer.Output.Contains("\"infotitle\":\"WebResponse Error\""));
 
         var listener = new HttpListener();
         string url = TestServer.url.Replace(new Uri(TestServer.url).Port.ToString(), (new Uri(TestServer.url).Port + 1).ToString());
