@@ -82,6 +82,7 @@ public class StartTests
         string clicked = "";
 
         ExceptionHandler.ShowPopUp(new PopUpData("Titel", "Zeile/nZwei", PopUpData.Type.blue, "Links", () => clicked += "L", true, "Rechts", () => clicked += "R"));
+        app.Run("click popUpScreen(Clone)", "wait 2.5");
         app.Run("click popUpScreen(Clone)/bt_actionLeft", "click popUpScreen(Clone)/bt_actionRight");
         Assert.Equal("LR", clicked);
         Assert.Equal(("Titel", "Zeile\nZwei", "Links", "Rechts"), (app.PopUp().txt_infoTitle.text, app.PopUp().txt_infoMessage.text, app.PopUp().txt_buttonLeft.text, app.PopUp().txt_buttonRight.text));

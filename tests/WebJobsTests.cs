@@ -79,6 +79,13 @@ public class WebJobsTests
             var clock = Stopwatch.StartNew();
             app.Until(a => bubble == null, 12);
             Assert.InRange(clock.Elapsed.TotalSeconds, 6, 12);
+
+            foreach (string kind in new[] { "tipps", "funfacts" }) TestServer.Put($"assets/texts/{kind}/1-german.txt", " ; ");
+            int requests = TestServer.Output.Length;
+            app = App.Registered(permission: 1).Start();
+            app.Until(a => TestServer.Output.Substring(requests).Contains("tipps/2-english.txt"));
+            app.Run("wait 0.5");
+            Assert.Empty(app.scene.Find("Canvas").GetComponentsInChildren<PopUp>());
         }
         finally
         {

@@ -163,7 +163,7 @@ namespace UnityEngine
             foreach (GameObject g in Descendants().ToList())
             {
                 g.destroyed = true;
-                foreach (Component c in g.components) c.destroyed = true;
+                foreach (Component c in g.components) { c.destroyed = true; if (c is Behaviour b && b.awoken) Engine.Call(b, "OnDestroy"); }
                 Engine.objects.Remove(g);
             }
             transform.SetParent(null, false);
@@ -448,7 +448,7 @@ namespace UnityEngine
 
         internal static void DestroyLater(Object obj, float seconds) => destroyLater.Add((obj, clock.Elapsed.TotalSeconds + seconds));
 
-        static void Call(Behaviour b, string method)
+        internal static void Call(Behaviour b, string method)
         {
             MethodInfo m = null;
             for (Type t = b.GetType(); m == null && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)

@@ -44,6 +44,11 @@ public class ExceptionHandler : MonoBehaviour
         Application.logMessageReceived += _onLogMessageReceived;
     }
 
+    void OnDestroy()
+    {
+        Application.logMessageReceived -= _onLogMessageReceived;
+    }
+
     private async void _onLogMessageReceived(string condition, string stackTrace, LogType type)
     {
         if (type != LogType.Error && type != LogType.Exception)

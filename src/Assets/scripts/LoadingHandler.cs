@@ -5,17 +5,18 @@ using UnityEngine.Events;
 public class LoadingHandler
 {
     public static GameObject loadingScreen;
+    static int shown;
 
     public static void ShowScreen(bool active = true)
     {
         loadingScreen.SetActive(active);
 
         if (active)
-            KillLoadingScreen();
+            KillLoadingScreen(++shown);
     }
 
-    static async Task KillLoadingScreen() {
+    static async Task KillLoadingScreen(int show) {
         await Task.Delay(10000);
-        ShowScreen(false);
+        if (show == shown) ShowScreen(false);
     }
 }

@@ -29,7 +29,7 @@ public class PopUp : MonoBehaviour, IPointerDownHandler
 
     public void DisplayWindow(PopUpData data)
     {
-        type = Type.information;
+        type = Type.window;
         txt_infoTitle.text = data.title;
         txt_infoMessage.text = data.description.Replace("/n","\n");
         txt_exceptionMessage.text = data.details;
@@ -74,6 +74,7 @@ public class PopUp : MonoBehaviour, IPointerDownHandler
     public async Task DestroyInformation(int time)
     {
         await Task.Delay(time*1000);
+        if (this == null) return;
         this.GetComponent<Animator>().SetTrigger("exit");
         Destroy(this.gameObject, 2);
     }
@@ -91,9 +92,9 @@ public class PopUpData
     public string details = "";
     public struct Type{
         public static Color red = new Color(255, 0, 0);
-        public static Color blue = new Color(0, 186, 255);
-        public static Color yellow = new Color(255, 50, 0);
-        public static Color green = new Color(0, 212, 0);
+        public static Color blue = new Color(0f, 186f / 255f, 1f);
+        public static Color yellow = new Color(1f, 50f / 255f, 0f);
+        public static Color green = new Color(0f, 212f / 255f, 0f);
         public static Color black = new Color(0, 0, 0);
     }
 

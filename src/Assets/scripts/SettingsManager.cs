@@ -108,7 +108,8 @@ public class SettingsManager : MonoBehaviour
         string ping = string.Empty;
         try
         {
-            PingReply reply = await new Ping().SendPingAsync(new Uri(QuaroLia.Server("https://schoolapp-server.example/")).Host);
+            using Ping pingSender = new Ping();
+            PingReply reply = await pingSender.SendPingAsync(new Uri(QuaroLia.Server("https://schoolapp-server.example/")).Host);
 
             ping = reply.Status == IPStatus.Success ? reply.RoundtripTime + "ms" : "not established";
             if (reply.Status == IPStatus.Success)

@@ -342,7 +342,7 @@ public class MainManager : MonoBehaviour
             {
                 foreach (string @string in stringArray)
                 {
-                    stringList.Add(@string);
+                    if (@string.Trim().Length > 0) stringList.Add(@string);
                 }
             }
             if (stringList.Count > 0)
