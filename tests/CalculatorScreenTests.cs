@@ -77,7 +77,9 @@ public class CalculatorScreenTests
         Assert.Equal("||||90||||||", Inputs());
         Assert.True(app.scene.Find<UnityEngine.UI.Toggle>("calculationInputGroup/11/Toggle_Hypotenuse_b").isOn);
 
+        c.calculationInputGroup.position = new Vector3(100, 50, 0);
         app.Run(Build + "2", "type calculationInputGroup/0 2", Calc);
+        Assert.Equal("(500, -25, 0)", c.calculationInputGroup.GetChild(3).position.ToString());
         Assert.Equal("Circle|2|4|12.566|12.566|0|0|0|0", c.calculationScreenTitle.text + "|" + Inputs());
         app.Run("set calculationInputGroup/0 1", Calc);
         Assert.Equal("1|2|6.283|3.142|0|0|0|0", Inputs());
@@ -130,6 +132,8 @@ public class CalculatorScreenTests
         Assert.Equal("-2|4|6|3|-1|für <b>x < 1</b> m.s.\nfür <b>x > 1</b> m.f.", T(c.IF_StreckungQuadrAllg, c.IF_bQuadr, c.IF_cQuadr, c.IF_Nullstelle1Quadr, c.IF_Nullstelle2Quadr, c.txt_montonieQuadr));
         app.Run(M + "SetupQuadrFunktionenScreen", "type IF_StreckungQuadrAllg 1", "type IF_bQuadr -2", "type IF_eQuadr -4", Calc);
         Assert.Equal("-3|1|3|-1|für <b>x < 1</b> m.f.\nfür <b>x > 1</b> m.s.", T(c.IF_cQuadr, c.IF_dQuadr, c.IF_Nullstelle1Quadr, c.IF_Nullstelle2Quadr, c.txt_montonieQuadr));
+        var q = new QuadratischeFunktion { a = new Result(1), b = new Result(-4), c = new Result(3), d = new Result(), e = new Result() }.CalculateQuadratischeFunktion();
+        Assert.Equal(2, q.Extrempunkt[QuadratischeFunktion.Extrema.Tiefpunkt].X.d);
     }
 
     [Fact]
@@ -152,6 +156,8 @@ public class CalculatorScreenTests
         Assert.Equal("1.2 m/s = 4.4 km/h", Shown());
         app.Run("set drop_Einheiten_Kategorien 2", "set drop_Einheit_links 5", "set drop_Einheit_rechts 6", "select IF_Einheiten_links", "set IF_Einheiten_links 250", "set drop_Einheiten_Kategorien 0");
         Assert.Equal("250 mm = 25 cm", Shown());
+        app.Run("select IF_Einheiten_rechts", "set IF_Einheiten_rechts 5+");
+        Assert.Equal("Error mm = 5+ cm", Shown());
     }
 
     [Fact]

@@ -205,6 +205,12 @@ namespace TMPro
             }
         }
 
+        public void SetTextWithoutNotify(string value)
+        {
+            current = value ?? "";
+            caret = Math.Min(caret, current.Length);
+        }
+
         public int caretPosition
         {
             get => caret;

@@ -217,6 +217,7 @@ namespace UnityEngine
         public Transform parent { get; private set; }
         public Vector3 localScale = Vector3.one;
         public Vector3 position;
+        public Vector3 localPosition { get => parent ? position + parent.position * -1f : position; set => position = parent ? parent.position + value : value; }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 

@@ -44,7 +44,7 @@ public class CalculationBuilder
     public GameObject InstantiateGameobject(GameObject original)
     {
         GameObject newObject = Object.Instantiate(original, group);
-        newObject.transform.position = new Vector3(cell % columns * spacing.x, -(cell / columns) * spacing.y, 0);
+        newObject.transform.localPosition = new Vector3(cell % columns * spacing.x, -(cell / columns) * spacing.y, 0);
         cell++;
         return newObject;
     }

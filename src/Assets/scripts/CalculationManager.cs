@@ -378,7 +378,7 @@ public class CalculationManager : MonoBehaviour
 
             if (IF_CalculatorInput.caretPosition < IF_CalculatorInput.text.Length)
             {
-                IF_CalculatorInput.caretPosition = IF_CalculatorInput.caretPosition - 2;
+                IF_CalculatorInput.caretPosition = IF_CalculatorInput.caretPosition - 1;
             }
         }
         else
@@ -849,7 +849,7 @@ public class CalculationManager : MonoBehaviour
         {
             quadrFunktion.Extrempunkt.TryGetValue(QuadratischeFunktion.Extrema.Tiefpunkt, out Punkt tiefpunkt);
 
-            double extremstelle = -tiefpunkt.X.d;
+            double extremstelle = tiefpunkt.X.d;
             txt_montonieQuadr.text = $"für <b>x < {extremstelle}</b> m.f.\nfür <b>x > {extremstelle}</b> m.s.";
         }
 
@@ -857,7 +857,7 @@ public class CalculationManager : MonoBehaviour
         {
             quadrFunktion.Extrempunkt.TryGetValue(QuadratischeFunktion.Extrema.Hochpunkt, out Punkt hochpunkt);
 
-            double extremstelle = -hochpunkt.X.d;
+            double extremstelle = hochpunkt.X.d;
             txt_montonieQuadr.text = $"für <b>x < {extremstelle}</b> m.s.\nfür <b>x > {extremstelle}</b> m.f.";
         }
     }
@@ -1074,7 +1074,7 @@ public class CalculationManager : MonoBehaviour
                 UnitConverterResult1 = GetValue(IF_Einheiten_links).d;
 
             value = GetValue(IF_Einheiten_links).d;
-            if (value == 0)
+            if (value == 0 && errorInIF == false)
             {
                 UnitConverterResult2 = 0;
                 IF_Einheiten_rechts.text = "0";
@@ -1101,8 +1101,10 @@ public class CalculationManager : MonoBehaviour
             }
 
             if (errorInIF == true)
-                IF_Einheiten_rechts.text = "Error";
-
+            {
+                IF_Einheiten_rechts.SetTextWithoutNotify("Error");
+                return;
+            }
         }
         else if (isIFSelected(IF_Einheiten_rechts) && changedIF == false) //conversion from right to left
         {
@@ -1110,7 +1112,7 @@ public class CalculationManager : MonoBehaviour
                 UnitConverterResult2 = GetValue(IF_Einheiten_rechts).d;
 
             value = GetValue(IF_Einheiten_rechts).d;
-            if (value == 0)
+            if (value == 0 && errorInIF == false)
             {
                 UnitConverterResult1 = 0;
                 IF_Einheiten_links.text = "0";
@@ -1137,7 +1139,10 @@ public class CalculationManager : MonoBehaviour
             }
 
             if (errorInIF == true)
-                IF_Einheiten_rechts.text = "Error";
+            {
+                IF_Einheiten_links.SetTextWithoutNotify("Error");
+                return;
+            }
         }
 
         InsertResultIntoIF();

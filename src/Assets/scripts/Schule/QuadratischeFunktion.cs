@@ -53,7 +53,7 @@ class QuadratischeFunktion
 
             // e
 
-            if (a.hasValue && d.hasValue && !e.hasValue)
+            if (a.hasValue && c.hasValue && d.hasValue && !e.hasValue)
             {
                 e = new Result(c.d - a.d * Sq(d.f).d);
             }
@@ -74,13 +74,13 @@ class QuadratischeFunktion
             //Tief
             if (e.hasValue && d.hasValue && a.d > 0)
             {
-                Extrempunkt[Extrema.Tiefpunkt] = new Punkt(new Result(-d.d), e);
+                Extrempunkt[Extrema.Tiefpunkt] = new Punkt(new Result(d.d), e);
             }
 
             //Hoch
             if (e.hasValue && d.hasValue && a.d < 0)
             {
-                Extrempunkt[Extrema.Hochpunkt] = new Punkt(new Result(-d.d), e);
+                Extrempunkt[Extrema.Hochpunkt] = new Punkt(new Result(d.d), e);
             }
         }
         if (!a.hasValue || a.d == 0)
