@@ -76,13 +76,13 @@ public class VertretungsplanManager : MonoBehaviour
         }
 
         string url = "https://cms.sachsen.schule/fileadmin/_special/gruppen/837/Vertretungsplan/p" + wochentags + ".xml";
-        string path = Application.dataPath + "Vertretungsplan.xml";
+        string path = System.IO.Path.Combine(Application.dataPath, "Vertretungsplan.xml");
 
         try
         {
             using (WebClient client = new WebClient())
             {
-                client.DownloadFile(QuaroLia.Server(url), path);
+                await client.DownloadFileTaskAsync(QuaroLia.Server(url), path);
             }
         }
         catch (Exception ex)

@@ -23,11 +23,11 @@ public class WebManager : MonoBehaviour
 
         AccountManager.Settings user = AccountManager.settings;
         string requestUrl = QuaroLia.websiteUrl + string.Format("Request/ModifyUser.php?method=addUser&id={0}&signedup={1}&{2}={3}&{4}={5}&{6}={7}&{8}={9}",
-            new object[] { user.identity.id, user.identity.signedUp,
-                ModifyUserRequestParameterName.lastonline, FormatDatetime(),
-                ModifyUserRequestParameterName.username, user.userdata.username,
+            new object[] { Uri.EscapeDataString(user.identity.id), Uri.EscapeDataString(user.identity.signedUp),
+                ModifyUserRequestParameterName.lastonline, Uri.EscapeDataString(FormatDatetime()),
+                ModifyUserRequestParameterName.username, Uri.EscapeDataString(user.userdata.username),
                 ModifyUserRequestParameterName.permission, (int)user.userdata.permissionState,
-                ModifyUserRequestParameterName.os, SettingsManager.GetOperatingSystem()
+                ModifyUserRequestParameterName.os, Uri.EscapeDataString(SettingsManager.GetOperatingSystem())
             });
 
         return await new HttpRequest(requestUrl).GetResponseAsync();
@@ -117,6 +117,7 @@ public class WebManager : MonoBehaviour
             if(!old.Contains(file))
             {
                 HttpRequest newsFile = await new HttpRequest(QuaroLia.websiteUrl + "assets/news/" + file + ".txt").GetStringAsync();
+                if (!newsFile.status.requestSuccess) continue;
                 old.Add(file);
                 ExceptionHandler.ShowPopUp(new PopUpData(LanguageManager.SetText("Hey, es gibt Neuigkeiten für dich!", "Hey, there are some news for you!"), newsFile.content.ToString(), PopUpData.Type.black, ""));
             }
@@ -225,7 +226,7 @@ public class HttpRequest
         }
     }
 
-    private async Task HandleResponse(HttpResponseMessage response)
+    private async Task HandleResponse(HttpResponseMessage response, bool postErrorReport = true)
     {
         string result = await response.Content.ReadAsStringAsync();
         content = new ResponseContent(result);
@@ -244,14 +245,14 @@ public class HttpRequest
             if (content.ToStringArray()[0] == "false")
             {
                 requestException = new RequestException(content.ToStringArray()[1]);
-                await WebManager.PostErrorReport(requestException.data);
+                if (postErrorReport) await WebManager.PostErrorReport(requestException.data);
             }
             else
             {
                 Debug.Log("exe");
                 ExceptionData Data = new ExceptionData("WebRequest failed", "Server did not return true", null);
                 Data.exceptionMessage = "Content: " + content + " /n Url: " + httpUrl + " /n Username: "+ AccountManager.settings.userdata.username + " /n ID: " + AccountManager.settings.identity.id;
-                await WebManager.PostErrorReport(Data);
+                if (postErrorReport) await WebManager.PostErrorReport(Data);
             }
         }
 
@@ -390,7 +391,7 @@ public class HttpRequest
             };
 
             HttpResponseMessage response = await WebManager.client.SendAsync(Request);
-            await HandleResponse(response);
+            await HandleResponse(response, false);
 
             if(!status.requestSuccess)
             {
@@ -443,7 +444,7 @@ public class ModifyUserRequestParameter
             value = "%uninstantiated%";
         }
 
-        parameter = name + '=' + value;
+        parameter = name + '=' + Uri.EscapeDataString(value);
     }
 
     public string parameter

@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using TMPro;
@@ -61,8 +62,16 @@ public class WebJobsTests
             app = app.Restart();
             app.Run("wait 1");
             Assert.Null(app.PopUp());
+
+            TestServer.Put("assets/news/Mehr.txt", "Noch mehr!");
+            int seen = TestServer.Output.Length;
+            app = new App(sameDataPath: app.dataPath).Start(a => TestServer.Output.Substring(seen).Contains("GetNews.php"));
+            Application.internetReachability = NetworkReachability.NotReachable;
+            app.Run("wait 1");
+            Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<PopUp>(), p => p.txt_infoTitle.text == "Ein unbekannter Fehler ist aufgetreten");
+            app.Restart().Until(a => a.PopUp()?.txt_infoMessage.text == "Noch mehr!");
         }
-        finally { TestServer.Remove("assets/news/Neu.txt"); }
+        finally { TestServer.Remove("assets/news/Neu.txt"); TestServer.Remove("assets/news/Mehr.txt"); }
     }
 
     [Fact]
@@ -113,8 +122,9 @@ public class WebJobsTests
         WebManager.PostErrorReport(new ExceptionData("Titel", "Nachricht"));
         app.Until(a => TestServer.Output.Contains("\"infotitle\":\"Titel\""));
 
+        int seen = TestServer.Output.Length;
         new HttpRequest(TestServer.url + "Request/ModifyUser.php?method=getUserByID&id=niemand").GetResponseAsync();
-        app.Until(a => TestServer.Output.Contains("\"infotitle\":\"WebResponse Error\""));
+        app.Until(a => TestServer.Output.Substring(seen).Contains("\"infotitle\":\"WebResponse Error\""));
 
         var listener = new HttpListener();
         string url = TestServer.url.Replace(new Uri(TestServer.url).Port.ToString(), (new Uri(TestServer.url).Port + 1).ToString());
@@ -127,7 +137,7 @@ public class WebJobsTests
             {
                 HttpListenerContext context = listener.GetContext();
                 lock (received) received.Add(context.Request.Url.AbsolutePath + " " + new StreamReader(context.Request.InputStream).ReadToEnd());
-                byte[] answer = Encoding.UTF8.GetBytes(received.Count == 1 ? "nein" : "true");
+                byte[] answer = Encoding.UTF8.GetBytes("nein");
                 context.Response.OutputStream.Write(answer, 0, answer.Length);
                 context.Response.Close();
             }
@@ -165,6 +175,38 @@ public class WebJobsTests
             Assert.Equal(("Aktualisieren", right), (popUp.txt_buttonLeft.text, popUp.bt_actionRight.gameObject.activeSelf ? popUp.txt_buttonRight.text : null));
         }
         finally { TestServer.Remove("QuaroLia/SchoolApp/Data/version.txt"); }
+    }
+
+    [Fact]
+    public void AUsernameWithQueryCharactersArrivesWhole()
+    {
+        App app = new App().Start();
+        app.Run("set IF_WelcomeUsername Anna & Ben", "call AccountManager.SignUp");
+        app.Until(a => a.Main.mainMenuScreen.activeSelf);
+        string user = $"{TestServer.url}Request/ModifyUser.php?method=getUserByID&id={AccountManager.settings.identity.id}";
+        Assert.Contains("\"username\":\"Anna & Ben\"", new HttpClient().GetStringAsync(user).Result);
+        app.Run("call SettingsManager.SaveUsername Ben & Anna");
+        app.Until(a => new HttpClient().GetStringAsync(user).Result.Contains("\"username\":\"Ben & Anna\""));
+    }
+
+    [Fact]
+    public void AFailedUpdateSaysSoAndHidesTheUpdateScreen()
+    {
+        string desktop = Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop)).FullName;
+        TestServer.Put("QuaroLia/SchoolApp/Data/version.txt", "1.4.0.0");
+        try
+        {
+            App app = App.Registered().Start(a => a.PopUp() != null);
+            app.Run("click popUpScreen(Clone)/bt_actionLeft");
+            app.Until(a => Resources.FindObjectsOfTypeAll<PopUp>().Any(p => p.txt_infoTitle.text == "Update fehlgeschlagen"));
+            app.Run("wait 1");
+            Assert.Equal(("Update fehlgeschlagen", false), (app.PopUp().txt_infoTitle.text, app.Main.autoUpdateScreen.activeSelf));
+        }
+        finally
+        {
+            TestServer.Remove("QuaroLia/SchoolApp/Data/version.txt");
+            foreach (string zip in Directory.GetFiles(desktop, "SchoolAppBuild-1.4.0.0-*")) File.Delete(zip);
+        }
     }
 
     [Fact]
@@ -230,6 +272,10 @@ public class WebJobsTests
             Assert.False(Directory.Exists(oldFolder));
             Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(app.dataPath), "new.txt")));
             Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<PopUp>(), p => p.txt_infoTitle.text == "Update verfügbar");
+
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(app.dataPath), "new.txt"), oldFolder);
+            app.Restart().Run("wait 0.5");
+            Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(app.dataPath), "new.txt")));
         }
         finally { TestServer.Remove("QuaroLia/SchoolApp/Data/version.txt"); }
     }

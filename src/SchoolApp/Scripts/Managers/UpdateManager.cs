@@ -187,7 +187,7 @@ internal class UpdateManager
             
 
             ExceptionHandler.ShowPopUp(new PopUpData(LanguageManager.SetText("Update erfolgreich installiert", "Updated successfully"),
-                LanguageManager.SetText("", $"The new version of the SchoolApp v{latestVersion} is stored on your computer at <i>{destinationPath}</i>.\nAll your settings and data has been transfered and your ready to start using our latest features."),
+                LanguageManager.SetText($"Die neue Version der SchoolApp v{latestVersion} ist auf deinem Computer unter <i>{destinationPath}</i> gespeichert.\nAlle deine Einstellungen und Daten wurden übertragen und du kannst direkt unsere neuesten Funktionen nutzen.", $"The new version of the SchoolApp v{latestVersion} is stored on your computer at <i>{destinationPath}</i>.\nAll your settings and data has been transfered and your ready to start using our latest features."),
                 PopUpData.Type.green, 
                 LanguageManager.SetText("Verlassen", "Quit"), () => { 
                     Application.Quit(); }, 
@@ -207,11 +207,11 @@ internal class UpdateManager
             LanguageManager.SetText("Beenden", "Quit"),
             () => { manager.Quit(); }));
 
-            File.WriteAllText("C:/Users/user/Desktop/test.txt", ex.StackTrace); 
+            File.WriteAllText(Path.Combine(Application.dataPath, "test.txt"), ex.StackTrace); 
         }
         finally
         {
-            manager.autoUpdateScreen.SetActive(true);
+            manager.autoUpdateScreen.SetActive(false);
         }
     }
 
@@ -262,7 +262,7 @@ internal class UpdateManager
         catch (Exception e)
         {
             ExceptionHandler.ShowPopUp(new PopUpData("Error", "test", PopUpData.Type.red, ""), new ExceptionData(e));
-            File.WriteAllText($"C:/Users/user/Documents/popup{new System.Random().Next(1, 10000)}.txt", e.Message + e.StackTrace);
+            File.WriteAllText(Path.Combine(Application.dataPath, $"popup{new System.Random().Next(1, 10000)}.txt"), e.Message + e.StackTrace);
         }
 
         await Task.Delay(1);
