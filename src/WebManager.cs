@@ -88,7 +88,7 @@ public class WebManager : MonoBehaviour
 
         HttpRequest request = await new HttpRequest(url).GetStringAsync();
 
-        return (request, request.content?.ToString());
+        return (request, request.content?.ToString() ?? "");
     }
 
     public static async Task<HttpRequest> HandleNews()

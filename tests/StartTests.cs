@@ -109,6 +109,8 @@ public class StartTests
 
         Assert.True(app.Main.welcomeScreen.activeSelf);
         Assert.Contains(Resources.FindObjectsOfTypeAll<PopUp>(), p => p.txt_infoTitle.text == "WebRequest failed");
+        app.Run("wait 2");
+        Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<PopUp>(), p => p.txt_infoTitle.text == "An unknown error occured");
     }
 
     [Fact]
