@@ -349,11 +349,6 @@ public class MainManager : MonoBehaviour
             {
                 int amount = new Random().Next(0, stringList.Count);
                 
-                if(stringList[amount].Trim().Length == 0)
-                {
-                    ShowInformation();
-                    return;
-                }
                 var gameObject = Instantiate(informationPopUp.gameObject.transform, canvas.transform).gameObject.GetComponent<PopUp>();
                 gameObject.DisplayInformation(new InformationData(preText, stringList[amount], _stay : false, _destroy : 7));
             }
