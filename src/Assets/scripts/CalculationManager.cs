@@ -58,7 +58,7 @@ public class CalculationManager : MonoBehaviour
 
     public static bool errorInIF = false;
 
-    string e = "Error";
+    string errorText = "Error";
     double UnitConverterResult1;
     double UnitConverterResult2;
 
@@ -165,9 +165,9 @@ public class CalculationManager : MonoBehaviour
             return;
         }
 
-        foreach (var gameObject in gameobjectsHit)
+        foreach (var hit in gameobjectsHit)
         {
-            if (gameObject.gameObject.TryGetComponent(out TMP_InputField inputField))
+            if (hit.gameObject.TryGetComponent(out TMP_InputField inputField))
             {
                 if(action == 0)
                 {
@@ -832,17 +832,17 @@ public class CalculationManager : MonoBehaviour
 
         quadrFunktion.CalculateQuadratischeFunktion();
 
-        IF_StreckungQuadrAllg.text = quadrFunktion.a.hasValue == true ? quadrFunktion.a.s : e;
-        IF_StreckungQuadrScheitelpunkt.text = quadrFunktion.a.hasValue == true ? quadrFunktion.a.s : e;
+        IF_StreckungQuadrAllg.text = quadrFunktion.a.hasValue == true ? quadrFunktion.a.s : errorText;
+        IF_StreckungQuadrScheitelpunkt.text = quadrFunktion.a.hasValue == true ? quadrFunktion.a.s : errorText;
 
-        IF_dQuadr.text = quadrFunktion.d.hasValue == true ? quadrFunktion.d.s : e;
-        IF_eQuadr.text = quadrFunktion.e.hasValue == true ? quadrFunktion.e.s : e;
+        IF_dQuadr.text = quadrFunktion.d.hasValue == true ? quadrFunktion.d.s : errorText;
+        IF_eQuadr.text = quadrFunktion.e.hasValue == true ? quadrFunktion.e.s : errorText;
 
-        IF_bQuadr.text = quadrFunktion.b.hasValue == true ? quadrFunktion.b.s : e;
-        IF_cQuadr.text = quadrFunktion.c.hasValue == true ? quadrFunktion.c.s : e;
+        IF_bQuadr.text = quadrFunktion.b.hasValue == true ? quadrFunktion.b.s : errorText;
+        IF_cQuadr.text = quadrFunktion.c.hasValue == true ? quadrFunktion.c.s : errorText;
 
-        IF_Nullstelle1Quadr.text = quadrFunktion.xo1.hasValue == true ? quadrFunktion.xo1.s : e;
-        IF_Nullstelle2Quadr.text = quadrFunktion.xo2.hasValue == true ? quadrFunktion.xo2.s : e;
+        IF_Nullstelle1Quadr.text = quadrFunktion.xo1.hasValue == true ? quadrFunktion.xo1.s : errorText;
+        IF_Nullstelle2Quadr.text = quadrFunktion.xo2.hasValue == true ? quadrFunktion.xo2.s : errorText;
 
         bool containsTiefpunkt = quadrFunktion.Extrempunkt.ContainsKey(QuadratischeFunktion.Extrema.Tiefpunkt);
         if(containsTiefpunkt == true && quadrFunktion.Extrempunkt.Count == 1)

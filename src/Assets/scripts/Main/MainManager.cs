@@ -148,13 +148,13 @@ public class MainManager : MonoBehaviour
 
     private async void Start()
     {
-        foreach (RectTransform gameObject in Resources.FindObjectsOfTypeAll<RectTransform>())
+        foreach (RectTransform rectTransform in Resources.FindObjectsOfTypeAll<RectTransform>())
         {
-            if (gameObject.tag == "AvailableSoon")
+            if (rectTransform.tag == "AvailableSoon")
             {
-                if(!gameObject.gameObject.TryGetComponent(out GameobjectDescription _description))
+                if(!rectTransform.gameObject.TryGetComponent(out GameobjectDescription _description))
                 {
-                    GameobjectDescription newDescription = gameObject.gameObject.AddComponent<GameobjectDescription>();
+                    GameobjectDescription newDescription = rectTransform.gameObject.AddComponent<GameobjectDescription>();
                     newDescription.txtDeutsch = "Bald verfügbar";
                     newDescription.txtEnglisch = "Available soon";
                 }
@@ -347,10 +347,10 @@ public class MainManager : MonoBehaviour
             }
             if (stringList.Count > 0)
             {
-                int amount = new Random().Next(0, stringList.Count);
+                int index = new Random().Next(0, stringList.Count);
                 
-                var gameObject = Instantiate(informationPopUp.gameObject.transform, canvas.transform).gameObject.GetComponent<PopUp>();
-                gameObject.DisplayInformation(new InformationData(preText, stringList[amount], _stay : false, _destroy : 7));
+                var popUp = Instantiate(informationPopUp.gameObject.transform, canvas.transform).gameObject.GetComponent<PopUp>();
+                popUp.DisplayInformation(new InformationData(preText, stringList[index], _stay : false, _destroy : 7));
             }
 
             await Task.Delay(new Random().Next(60, 120) * 1000);

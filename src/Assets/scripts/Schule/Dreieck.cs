@@ -22,7 +22,7 @@ class Dreieck
         if (i % 3 == 1) return ref beta;
         return ref gamma;
     }
-    static bool K(double v) => v > 0 && !double.IsInfinity(v);
+    static bool Bekannt(double v) => v > 0 && !double.IsInfinity(v);
     static double Sin(double deg) => Math.Sin(deg * Math.PI / 180);
     static double Cos(double deg) => Math.Cos(deg * Math.PI / 180);
     static double Tan(double deg) => Math.Tan(deg * Math.PI / 180);
@@ -40,45 +40,45 @@ class Dreieck
 
         void Kathete(ref double x, ref double y, ref double wx, ref double wy, ref double px, ref double py)
         {
-            if (!K(wx) && K(wy)) wx = 90 - wy;
-            if (!K(z) && K(x) && K(y)) z = Math.Sqrt(x * x + y * y);
-            if (!K(z) && K(x) && K(px)) z = x * x / px;
-            if (!K(z) && K(x) && K(py)) z = (py + Math.Sqrt(py * py + 4 * x * x)) / 2;
-            if (!K(z) && K(x) && K(wx)) z = x / Sin(wx);
-            if (!K(z) && K(u) && K(x)) z = ((u - x) + x * x / (u - x)) / 2;
-            if (!K(z) && K(u) && K(wx)) z = u / (Sin(wx) + Cos(wx) + 1);
-            if (!K(x) && K(z) && K(y)) x = Math.Sqrt(z * z - y * y);
-            if (!K(x) && K(z) && K(px)) x = Math.Sqrt(z * px);
-            if (!K(x) && K(z) && K(wx)) x = z * Sin(wx);
-            if (!K(x) && K(y) && K(wx)) x = y * Tan(wx);
-            if (!K(x) && K(h) && K(wy)) x = h / Sin(wy);
-            if (!K(x) && K(h) && K(px)) x = Math.Sqrt(h * h + px * px);
-            if (!K(x) && K(A) && K(y)) x = 2 * A / y;
-            if (!K(x) && K(A) && K(wx)) x = Math.Sqrt(2 * A * Tan(wx));
-            if (!K(wx) && K(x) && K(z)) wx = Math.Asin(x / z) * 180 / Math.PI;
-            if (!K(px) && K(x) && K(z)) px = x * x / z;
-            if (!K(px) && K(z) && K(py)) px = z - py;
-            if (!K(px) && K(h) && K(py)) px = h * h / py;
-            if (!K(px) && K(h) && K(x)) px = Math.Sqrt(x * x - h * h);
+            if (!Bekannt(wx) && Bekannt(wy)) wx = 90 - wy;
+            if (!Bekannt(z) && Bekannt(x) && Bekannt(y)) z = Math.Sqrt(x * x + y * y);
+            if (!Bekannt(z) && Bekannt(x) && Bekannt(px)) z = x * x / px;
+            if (!Bekannt(z) && Bekannt(x) && Bekannt(py)) z = (py + Math.Sqrt(py * py + 4 * x * x)) / 2;
+            if (!Bekannt(z) && Bekannt(x) && Bekannt(wx)) z = x / Sin(wx);
+            if (!Bekannt(z) && Bekannt(u) && Bekannt(x)) z = ((u - x) + x * x / (u - x)) / 2;
+            if (!Bekannt(z) && Bekannt(u) && Bekannt(wx)) z = u / (Sin(wx) + Cos(wx) + 1);
+            if (!Bekannt(x) && Bekannt(z) && Bekannt(y)) x = Math.Sqrt(z * z - y * y);
+            if (!Bekannt(x) && Bekannt(z) && Bekannt(px)) x = Math.Sqrt(z * px);
+            if (!Bekannt(x) && Bekannt(z) && Bekannt(wx)) x = z * Sin(wx);
+            if (!Bekannt(x) && Bekannt(y) && Bekannt(wx)) x = y * Tan(wx);
+            if (!Bekannt(x) && Bekannt(h) && Bekannt(wy)) x = h / Sin(wy);
+            if (!Bekannt(x) && Bekannt(h) && Bekannt(px)) x = Math.Sqrt(h * h + px * px);
+            if (!Bekannt(x) && Bekannt(A) && Bekannt(y)) x = 2 * A / y;
+            if (!Bekannt(x) && Bekannt(A) && Bekannt(wx)) x = Math.Sqrt(2 * A * Tan(wx));
+            if (!Bekannt(wx) && Bekannt(x) && Bekannt(z)) wx = Math.Asin(x / z) * 180 / Math.PI;
+            if (!Bekannt(px) && Bekannt(x) && Bekannt(z)) px = x * x / z;
+            if (!Bekannt(px) && Bekannt(z) && Bekannt(py)) px = z - py;
+            if (!Bekannt(px) && Bekannt(h) && Bekannt(py)) px = h * h / py;
+            if (!Bekannt(px) && Bekannt(h) && Bekannt(x)) px = Math.Sqrt(x * x - h * h);
         }
 
         int i = 0;
-        while (!K(x) || !K(y) || !K(z) || !K(wx) || !K(wy) || !K(px) || !K(py) || !K(h) || !K(A) || !K(u))
+        while (!Bekannt(x) || !Bekannt(y) || !Bekannt(z) || !Bekannt(wx) || !Bekannt(wy) || !Bekannt(px) || !Bekannt(py) || !Bekannt(h) || !Bekannt(A) || !Bekannt(u))
         {
             if (i > 5)
             {
                 break;
             }
             i++;
-            if (!K(z) && K(px) && K(py)) z = px + py;
-            if (!K(z) && K(A) && K(h)) z = 2 * A / h;
+            if (!Bekannt(z) && Bekannt(px) && Bekannt(py)) z = px + py;
+            if (!Bekannt(z) && Bekannt(A) && Bekannt(h)) z = 2 * A / h;
             Kathete(ref x, ref y, ref wx, ref wy, ref px, ref py);
             Kathete(ref y, ref x, ref wy, ref wx, ref py, ref px);
-            if (!K(h) && K(px) && K(py)) h = Math.Sqrt(px * py);
-            if (!K(h) && K(x) && K(y) && K(z)) h = x * y / z;
-            if (!K(h) && K(A) && K(z)) h = 2 * A / z;
-            if (!K(A) && K(x) && K(y)) A = x * y / 2;
-            if (!K(u) && K(x) && K(y) && K(z)) u = x + y + z;
+            if (!Bekannt(h) && Bekannt(px) && Bekannt(py)) h = Math.Sqrt(px * py);
+            if (!Bekannt(h) && Bekannt(x) && Bekannt(y) && Bekannt(z)) h = x * y / z;
+            if (!Bekannt(h) && Bekannt(A) && Bekannt(z)) h = 2 * A / z;
+            if (!Bekannt(A) && Bekannt(x) && Bekannt(y)) A = x * y / 2;
+            if (!Bekannt(u) && Bekannt(x) && Bekannt(y) && Bekannt(z)) u = x + y + z;
         }
 
         dr.Seite(k + 1) = (float)x;

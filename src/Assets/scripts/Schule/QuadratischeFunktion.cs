@@ -23,12 +23,12 @@ class QuadratischeFunktion
 
     public QuadratischeFunktion CalculateQuadratischeFunktion()
     {
-        int cunt = 0;
+        int i = 0;
         Extrempunkt = new Dictionary<Extrema, Punkt>();
         while (!a.hasValue || !b.hasValue || !c.hasValue || !d.hasValue || !e.hasValue)
         {
-            cunt++;
-            if (cunt > 2)
+            i++;
+            if (i > 2)
             {
                 break;
             }

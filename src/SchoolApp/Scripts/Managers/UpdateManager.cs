@@ -102,12 +102,11 @@ internal class UpdateManager
             int x = random.Next(1000, 10000);
 
             string currentApplicationPath = Path.GetDirectoryName(Application.dataPath);
-            var o = Directory.GetParent(Path.GetDirectoryName(Application.dataPath));
-            string parentDirectory = o.FullName;
+            var parentDirectory = Directory.GetParent(Path.GetDirectoryName(Application.dataPath));
 
             string sourcePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), $"SchoolAppBuild-{latestVersion}-zip{x}.zip");
             string copyPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), $"SchoolAppBuild-{latestVersion}-folder{x}");
-            string destinationOriginPath = Path.Combine(o.FullName, $"SchoolApp-{latestVersion}");
+            string destinationOriginPath = Path.Combine(parentDirectory.FullName, $"SchoolApp-{latestVersion}");
             string destinationPath = destinationOriginPath;
 
 

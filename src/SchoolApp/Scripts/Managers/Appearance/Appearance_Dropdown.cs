@@ -35,23 +35,23 @@ public class Appearance_Dropdown : MonoBehaviour
     #region -
     public void ChangeColor()
     {
-        TMP_Dropdown btn = gameObject.GetComponent<TMP_Dropdown>();
+        TMP_Dropdown dropdown = gameObject.GetComponent<TMP_Dropdown>();
 
-        if (btn == null) return;
+        if (dropdown == null) return;
 
         switch (AppearanceManager.selectedAppearanceMode)
         {
             case AccountManager.AppearanceMode.lightmode:
-                btn.colors = lightMode;
+                dropdown.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.darkmode:
-                btn.colors = darkMode;
+                dropdown.colors = darkMode;
                 break;
             case AccountManager.AppearanceMode.obenmode:
-                btn.colors = lightMode;
+                dropdown.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.discordmode:
-                btn.colors = darkMode;
+                dropdown.colors = darkMode;
                 break;
         }
     }

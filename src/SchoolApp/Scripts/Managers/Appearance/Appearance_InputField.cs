@@ -35,24 +35,24 @@ public class Appearance_InputField : MonoBehaviour
     #region -
     public void ChangeColor()
     {
-        TMP_InputField btn = gameObject.GetComponent<TMP_InputField>();
+        TMP_InputField inputField = gameObject.GetComponent<TMP_InputField>();
 
-        if (btn == null) return;
+        if (inputField == null) return;
 
         switch (AppearanceManager.selectedAppearanceMode)
         {
             
             case AccountManager.AppearanceMode.lightmode:
-                btn.colors = lightMode;
+                inputField.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.darkmode:
-                btn.colors = darkMode;
+                inputField.colors = darkMode;
                 break;
             case AccountManager.AppearanceMode.obenmode:
-                btn.colors = lightMode;
+                inputField.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.discordmode:
-                btn.colors = darkMode;
+                inputField.colors = darkMode;
                 break;
         }
     }

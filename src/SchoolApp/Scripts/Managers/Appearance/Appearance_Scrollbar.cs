@@ -33,24 +33,24 @@ public class Appearance_Scrollbar : MonoBehaviour
     #region -
     public void ChangeColor()
     {
-        Scrollbar btn = gameObject.GetComponent<Scrollbar>();
+        Scrollbar scrollbar = gameObject.GetComponent<Scrollbar>();
 
-        if (btn == null) return;
+        if (scrollbar == null) return;
 
         switch (AppearanceManager.selectedAppearanceMode)
         {
       
             case AccountManager.AppearanceMode.lightmode:
-                btn.colors = lightMode;
+                scrollbar.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.darkmode:
-                btn.colors = darkMode;
+                scrollbar.colors = darkMode;
                 break;
             case AccountManager.AppearanceMode.obenmode:
-                btn.colors = lightMode;
+                scrollbar.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.discordmode:
-                btn.colors = darkMode;
+                scrollbar.colors = darkMode;
                 break;
         }
     }

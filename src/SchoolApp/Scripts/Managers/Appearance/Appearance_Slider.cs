@@ -33,24 +33,24 @@ public class Appearance_Slider : MonoBehaviour
     #region -
     public void ChangeColor()
     {
-        Slider btn = gameObject.GetComponent<Slider>();
+        Slider slider = gameObject.GetComponent<Slider>();
 
-        if (btn == null) return;
+        if (slider == null) return;
 
         switch (AppearanceManager.selectedAppearanceMode)
         {
         
             case AccountManager.AppearanceMode.lightmode:
-                btn.colors = lightMode;
+                slider.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.darkmode:
-                btn.colors = darkMode;
+                slider.colors = darkMode;
                 break;
             case AccountManager.AppearanceMode.obenmode:
-                btn.colors = lightMode;
+                slider.colors = lightMode;
                 break;
             case AccountManager.AppearanceMode.discordmode:
-                btn.colors = darkMode;
+                slider.colors = darkMode;
                 break;
         }
     }
