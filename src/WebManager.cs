@@ -23,12 +23,11 @@ public class WebManager : MonoBehaviour
 
         AccountManager.Settings user = AccountManager.settings;
         string requestUrl = QuaroLia.websiteUrl + string.Format("Request/ModifyUser.php?method=addUser&id={0}&signedup={1}&{2}={3}&{4}={5}&{6}={7}&{8}={9}",
-            new object[] { Uri.EscapeDataString(user.identity.id), Uri.EscapeDataString(user.identity.signedUp),
+            Uri.EscapeDataString(user.identity.id), Uri.EscapeDataString(user.identity.signedUp),
                 ModifyUserRequestParameterName.lastonline, Uri.EscapeDataString(FormatDatetime()),
                 ModifyUserRequestParameterName.username, Uri.EscapeDataString(user.userdata.username),
                 ModifyUserRequestParameterName.permission, (int)user.userdata.permissionState,
-                ModifyUserRequestParameterName.os, Uri.EscapeDataString(SettingsManager.GetOperatingSystem())
-            });
+                ModifyUserRequestParameterName.os, Uri.EscapeDataString(SettingsManager.GetOperatingSystem()));
 
         return await new HttpRequest(requestUrl).GetResponseAsync();
     }
@@ -104,10 +103,9 @@ public class WebManager : MonoBehaviour
 
         string[] content = response.content.ToStringArray();
 
-        List<string> news = new List<string>();
-        List<string> old = AccountManager.settings.userdata.openedNews.ToList<string>();
+        List<string> news = content.ToList();
+        List<string> old = AccountManager.settings.userdata.openedNews.ToList();
 
-        news = content.ToList();
         news.RemoveAt(0);
 
         old = old.Where(x => news.Contains(x)).ToList();
@@ -133,7 +131,7 @@ public class WebManager : MonoBehaviour
     {
         LoadingHandler.ShowScreen(true);
 
-        string url = QuaroLia.websiteUrl + $"Request/GetUserData.php?method=approveID&id=" + id;
+        string url = QuaroLia.websiteUrl + "Request/GetUserData.php?method=approveID&id=" + id;
 
         return await new HttpRequest(url).GetResponseAsync();
     }

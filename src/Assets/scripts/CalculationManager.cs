@@ -194,8 +194,7 @@ public class CalculationManager : MonoBehaviour
             return new Result(null);
         }
 
-        Result convertedValue = Calculator.Calculate(IF.text);
-        return convertedValue;
+        return Calculator.Calculate(IF.text);
     }
 
     private void SetText(TMP_InputField IF, Result value)
@@ -235,7 +234,7 @@ public class CalculationManager : MonoBehaviour
                     if (currentInputArray[i] != lastInputArray[i])
                     {
 
-                        if (currentInputArray[i] == Convert.ToChar("(") && IF_CalculatorInput.caretPosition == i)
+                        if (currentInputArray[i] == '(' && IF_CalculatorInput.caretPosition == i)
                         {
                             lastInput = IF_CalculatorInput.text.Insert(i + 1, ")");
                             IF_CalculatorInput.text = IF_CalculatorInput.text.Insert(i + 1, ")");
@@ -294,7 +293,7 @@ public class CalculationManager : MonoBehaviour
                 {
                     if (currentInputArray[i] != lastInputArray[i])
                     {
-                        if (lastInputArray[i] == Convert.ToChar("(") && currentInputArray[i] == Convert.ToChar(")"))
+                        if (lastInputArray[i] == '(' && currentInputArray[i] == ')')
                         {
                             lastInput = IF_CalculatorInput.text.Remove(i, 1);
                             IF_CalculatorInput.text = IF_CalculatorInput.text.Remove(i, 1);
@@ -950,7 +949,7 @@ public class CalculationManager : MonoBehaviour
 
     public TMP_InputField[] KreisInputs()
     {
-        TMP_InputField[] IFs = new TMP_InputField[] {
+        return new TMP_InputField[] {
             IF_Kreis_Radius,
             IF_Kreis_Durchmesser,
             IF_Kreis_Umfang,
@@ -960,13 +959,11 @@ public class CalculationManager : MonoBehaviour
             IF_Kreis_Zentriwinkel,
             IF_Kreis_Bogenmaß
         };
-
-        return IFs;
     }
 
     public TMP_InputField[] DreieckInputs()
     {
-        TMP_InputField[] IFs = new TMP_InputField[] {
+        return new TMP_InputField[] {
             IF_Dreieck_Seite_a,
             IF_Dreieck_Seite_b,
             IF_Dreieck_Seite_c,
@@ -979,13 +976,11 @@ public class CalculationManager : MonoBehaviour
             IF_Dreieck_HypAbs_q,
             IF_Dreieck_HypAbs_p
         };
-
-        return IFs;
     }
 
     public TMP_InputField[] LinFunktionenInputs()
     {
-        TMP_InputField[] IFs = new TMP_InputField[] {
+        return new TMP_InputField[] {
             IF_anstieg,
             IF_achsenabschnitt,
             IF_nullstelleLinF,
@@ -994,13 +989,11 @@ public class CalculationManager : MonoBehaviour
             IF_y1LinF,
             IF_y2LinF
         };
-
-        return IFs;
     }
 
     public TMP_InputField[] QuadrFunktionenInputs()
     {
-        TMP_InputField[] IFs = new TMP_InputField[] {
+        return new TMP_InputField[] {
             IF_StreckungQuadrAllg,
             IF_StreckungQuadrScheitelpunkt,
             IF_bQuadr,
@@ -1010,13 +1003,11 @@ public class CalculationManager : MonoBehaviour
             IF_Nullstelle1Quadr,
             IF_Nullstelle2Quadr
         };
-
-        return IFs;
     }
 
     public TMP_InputField[] KreiszylinderInputs()
     {
-        TMP_InputField[] IFs = new TMP_InputField[] {
+        return new TMP_InputField[] {
             IF_Kreiszylinder_Volumen,
             IF_Kreiszylinder_Mantelfläche,
             IF_Kreiszylinder_Höhe,
@@ -1024,13 +1015,11 @@ public class CalculationManager : MonoBehaviour
             IF_Kreiszylinder_Radius,
             IF_Kreiszylinder_Grundfläche,
         };
-
-        return IFs;
     }
 
     public TMP_InputField[] KreiskegelInputs()
     {
-        TMP_InputField[] IFs = new TMP_InputField[] {
+        return new TMP_InputField[] {
             IF_Kreiskegel_Radius,
             IF_Kreiskegel_Höhe,
             IF_Kreiskegel_Seitenlänge,
@@ -1039,8 +1028,6 @@ public class CalculationManager : MonoBehaviour
             IF_Kreiskegel_Oberfläche,
             IF_Kreiskegel_Volumen
         };
-
-        return IFs;
     }
 
     public void SetupUnitConverterScreen()
@@ -1051,7 +1038,7 @@ public class CalculationManager : MonoBehaviour
         drop_optionen_list_cat.Clear();
         foreach (string s in UnitConverter.UnitCategories_string_array)
         {
-            drop_optionen_list_cat.Add(new TMP_Dropdown.OptionData() { text = s.ToString() });
+            drop_optionen_list_cat.Add(new TMP_Dropdown.OptionData() { text = s });
         }
 
         drop_Einheiten_Kategorien.ClearOptions();        
@@ -1160,7 +1147,7 @@ public class CalculationManager : MonoBehaviour
                 {
                     foreach (string s in UnitConverter.weg_string_array)
                     {
-                        options.Add(new TMP_Dropdown.OptionData() { text = s.ToString() });
+                        options.Add(new TMP_Dropdown.OptionData() { text = s });
                     }
                 }
                 break;
@@ -1169,7 +1156,7 @@ public class CalculationManager : MonoBehaviour
                 {
                     foreach (string s in UnitConverter.flaeche_string_array)
                     {
-                        options.Add(new TMP_Dropdown.OptionData() { text = s.ToString() });
+                        options.Add(new TMP_Dropdown.OptionData() { text = s });
                     }
                 }
                 break;
@@ -1178,7 +1165,7 @@ public class CalculationManager : MonoBehaviour
                 {
                     foreach (string s in UnitConverter.volumen_string_array)
                     {
-                        options.Add(new TMP_Dropdown.OptionData() { text = s.ToString() });
+                        options.Add(new TMP_Dropdown.OptionData() { text = s });
                     }
                 }
                 break;
@@ -1187,7 +1174,7 @@ public class CalculationManager : MonoBehaviour
                 {
                     foreach (string s in UnitConverter.geschwindigkeit_string_array)
                     {
-                        options.Add(new TMP_Dropdown.OptionData() { text = s.ToString() });
+                        options.Add(new TMP_Dropdown.OptionData() { text = s });
                     }
                 }
                 break;
@@ -1209,11 +1196,7 @@ public class CalculationManager : MonoBehaviour
 
     public void SwapUnits()
     {
-        double temp1 = UnitConverterResult2;
-        double temp2 = UnitConverterResult1;
-
-        UnitConverterResult1 = temp1;
-        UnitConverterResult2 = temp2;
+        (UnitConverterResult1, UnitConverterResult2) = (UnitConverterResult2, UnitConverterResult1);
 
         (IF_Einheiten_links.text, IF_Einheiten_rechts.text) = (Math.Round(UnitConverterResult1, digits).ToString(), Math.Round(UnitConverterResult2, digits).ToString());
 

@@ -6,7 +6,6 @@ public class PDFManager : MonoBehaviour
         Dreiecke = 0,
         LineareFunktionen = 1
     }
-    [HideInInspector]
     public static string PDFFolderPath()
     {
         return Application.dataPath + "/PDF";
@@ -14,7 +13,7 @@ public class PDFManager : MonoBehaviour
 
     public void showPDF(int pdfTypeInt)
     {
-        if (pdfTypeInt == 0) Application.OpenURL(PDFFolderPath() + "/DreieckPDF.pdf");
-        if (pdfTypeInt == 1) Application.OpenURL(PDFFolderPath() + "/LineareFunktionen.pdf");
+        if (pdfTypeInt == (int)PDFType.Dreiecke) Application.OpenURL(PDFFolderPath() + "/DreieckPDF.pdf");
+        if (pdfTypeInt == (int)PDFType.LineareFunktionen) Application.OpenURL(PDFFolderPath() + "/LineareFunktionen.pdf");
     }
 }

@@ -30,15 +30,15 @@ class Kreis
                     Debug.Log(u);
                     if (u.hasValue)
                     {
-                        r = new (Convert.ToSingle(u.f / (2 * Mathf.PI)));
+                        r = new (u.f / (2 * Mathf.PI));
                     }
                     if (d.hasValue)
                     {
-                        r = new (Convert.ToSingle(d.f / 2));
+                        r = new (d.f / 2);
                     }
                     if (balpha.hasValue && alpha.hasValue)
                     {
-                        r = new (Convert.ToSingle(180 * balpha.f / (alpha.f * Mathf.PI)));
+                        r = new (180 * balpha.f / (alpha.f * Mathf.PI));
                     }
                     if (A.hasValue)
                     {
@@ -50,40 +50,40 @@ class Kreis
                     }
                     if (Aalpha.hasValue && balpha.hasValue)
                     {
-                        r = new (Convert.ToSingle(2 * Aalpha.f / balpha.f));
+                        r = new (2 * Aalpha.f / balpha.f);
                     }
                     if (x.hasValue && balpha.hasValue)
                     {
-                        r = new (Convert.ToSingle(balpha.f / x.f));
+                        r = new (balpha.f / x.f);
                     }
                     Debug.Log(r);
                 }
                 // d
                 if (!d.hasValue && r.hasValue)
                 {
-                    d = new Result(Convert.ToSingle(2 * r.f));
+                    d = new Result(2 * r.f);
                 }
                 // u
                 if (!u.hasValue && r.hasValue)
                 {
-                    u = new Result(Convert.ToSingle(2 * Mathf.PI * r.f));
+                    u = new Result(2 * Mathf.PI * r.f);
                 }
                 if (!u.hasValue && d.hasValue)
                 {
-                    u = new Result(Convert.ToSingle(Mathf.PI * d.f));
+                    u = new Result(Mathf.PI * d.f);
                 }
                 //A
                 if (!A.hasValue && r.hasValue)
                 {
-                    A = new Result(Convert.ToSingle(Mathf.PI * r.f * r.f));
+                    A = new Result(Mathf.PI * r.f * r.f);
                 }
                 if (!balpha.hasValue && r.hasValue && alpha.hasValue)
                 {
-                    balpha = new Result(Convert.ToSingle(r.f * (Mathf.PI * alpha.f) / 180));
+                    balpha = new Result(r.f * (Mathf.PI * alpha.f) / 180);
                 }
                 if (!balpha.hasValue && r.hasValue && x.hasValue)
                 {
-                    balpha = new Result(Convert.ToSingle(x.f * r.f));
+                    balpha = new Result(x.f * r.f);
                 }
                 if (!alpha.hasValue && !Aalpha.hasValue && !balpha.hasValue)
                 {
@@ -91,11 +91,11 @@ class Kreis
                 }
                 if (!Aalpha.hasValue && balpha.hasValue && r.hasValue)
                 {
-                    Aalpha = new Result(Convert.ToSingle(balpha.f * r.f / 2));
+                    Aalpha = new Result(balpha.f * r.f / 2);
                 }
                 if (!Aalpha.hasValue && r.hasValue && alpha.hasValue)
                 {
-                    Aalpha = new Result(Convert.ToSingle(Mathf.PI * r.f * r.f * (alpha.f / 360)));
+                    Aalpha = new Result(Mathf.PI * r.f * r.f * (alpha.f / 360));
                 }
                 if (!alpha.hasValue && !Aalpha.hasValue && !balpha.hasValue)
                 {
@@ -103,11 +103,11 @@ class Kreis
                 }
                 if (!alpha.hasValue && balpha.hasValue && r.hasValue)
                 {
-                    alpha = new Result(Convert.ToSingle(180 * balpha.f / (r.f * Mathf.PI)));
+                    alpha = new Result(180 * balpha.f / (r.f * Mathf.PI));
                 }
                 if (!alpha.hasValue && Aalpha.hasValue && r.hasValue)
                 {
-                    alpha = new Result(Convert.ToSingle((360 * Aalpha.f) / (Mathf.PI * r.f * r.f)));
+                    alpha = new Result((360 * Aalpha.f) / (Mathf.PI * r.f * r.f));
                 }
                 if (!alpha.hasValue && !Aalpha.hasValue && !balpha.hasValue)
                 {
@@ -115,7 +115,7 @@ class Kreis
                 }
                 if (!x.hasValue && balpha.hasValue && r.hasValue)
                 {
-                    x = new Result(Convert.ToSingle(balpha.f / r.f));
+                    x = new Result(balpha.f / r.f);
                 }
                 if (!x.hasValue && !balpha.hasValue && !r.hasValue)
                 {
