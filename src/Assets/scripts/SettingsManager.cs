@@ -114,11 +114,11 @@ public class SettingsManager : MonoBehaviour
             ping = reply.Status == IPStatus.Success ? reply.RoundtripTime + "ms" : "not established";
             if (reply.Status == IPStatus.Success)
             {
-                if (reply.RoundtripTime < 20L)
+                if (reply.RoundtripTime < 20)
                     ping += "\nLow";
-                else if (reply.RoundtripTime < 100L)
+                else if (reply.RoundtripTime < 100)
                     ping += "\nStable";
-                else if (reply.RoundtripTime < 200L)
+                else if (reply.RoundtripTime < 200)
                     ping += "\nHigh";
                 else
                     ping += "\nUnstable";
@@ -203,7 +203,7 @@ public class SettingsManager : MonoBehaviour
         AccountManager.settings.userdata.username = username;
         AccountManager.Settings.Save(AccountManager.Settings.Type.userdata, false);
 
-        await WebManager.ModifyUserRequest(true, true, new ModifyUserRequestParameter[] { new ModifyUserRequestParameter(WebManager.ModifyUserRequestParameterName.username, username) });
+        await WebManager.ModifyUserRequest(true, true, new ModifyUserRequestParameter(WebManager.ModifyUserRequestParameterName.username, username));
         return;
     }
 
@@ -296,20 +296,20 @@ public class SettingsManager : MonoBehaviour
         txt_Success.enabled = false;
 
         toggles_permission[permissions].isOn = true;
-        if (permissions == 0)
+        if (permissions == (int)AccountManager.PermissionState.basic)
         {
             txt_permissions_description.text = LanguageManager.SetText("Zugriff auf allgemeine Funktionen der App", "Access to general features of SchoolApp");
             tempSelectedPermissions = AccountManager.PermissionState.basic;
         }
 
-        if (permissions == 1)
+        if (permissions == (int)AccountManager.PermissionState.school)
         {
             txt_permissions_description.text = LanguageManager.SetText("Zugriff auf den Vertretungsplan", "Access to the Vertretungsplan");
             txt_permissions_password_description.text = LanguageManager.SetText("Das normale Vertretungsplan - Passwort", "The normal password of the Vertretungsplan");
             tempSelectedPermissions = AccountManager.PermissionState.school;
         }
 
-        if (permissions == 2)
+        if (permissions == (int)AccountManager.PermissionState.klasse)
         {
             txt_permissions_description.text = LanguageManager.SetText("Zugriff auf den SchulKalender", "Access to the SchoolCalendar");
             txt_permissions_password_description.text = LanguageManager.SetText("Das klasseninterne Passwort", "The class intern password");
@@ -361,7 +361,7 @@ public class SettingsManager : MonoBehaviour
         AccountManager.settings.userdata.permissionState = tempSelectedPermissions;
         AccountManager.Settings.Save(AccountManager.Settings.Type.userdata, false);
         SetMainMenuButtons();
-        await WebManager.ModifyUserRequest(true, true, new ModifyUserRequestParameter[] { new ModifyUserRequestParameter(WebManager.ModifyUserRequestParameterName.permission, ((int)tempSelectedPermissions).ToString()) });
+        await WebManager.ModifyUserRequest(true, true, new ModifyUserRequestParameter(WebManager.ModifyUserRequestParameterName.permission, ((int)tempSelectedPermissions).ToString()));
 
         return;
     }
@@ -412,7 +412,7 @@ public class SettingsManager : MonoBehaviour
     {
         txt_maxDays.text = maxdays.ToString();
         CalendarManager.lastRefresh = DateTime.MinValue;
-        AccountManager.settings.schoolCalendar.maxDays = new Result(maxdays).i;
+        AccountManager.settings.schoolCalendar.maxDays = (int)Math.Round(maxdays);
         AccountManager.Settings.Save(AccountManager.Settings.Type.schoolcalendar, false);
     }
 
@@ -420,14 +420,14 @@ public class SettingsManager : MonoBehaviour
     {
         txt_maxEvents.text = maxevents.ToString();
         CalendarManager.lastRefresh = DateTime.MinValue;
-        AccountManager.settings.schoolCalendar.maxEvents = new Result(maxevents).i;
+        AccountManager.settings.schoolCalendar.maxEvents = (int)Math.Round(maxevents);
         AccountManager.Settings.Save(AccountManager.Settings.Type.schoolcalendar, false);
     }
 
     public void SaveRefreshTime(float time)
     {
         txt_refreshTimespan.text = time.ToString();
-        AccountManager.settings.schoolCalendar.calendarRefreshTimeSpan = new Result(time).i;
+        AccountManager.settings.schoolCalendar.calendarRefreshTimeSpan = (int)Math.Round(time);
         AccountManager.Settings.Save(AccountManager.Settings.Type.schoolcalendar, false);
     }
 
@@ -473,7 +473,7 @@ public class SettingsManager : MonoBehaviour
     public void SaveCalculator_Decimals(float value)
     {
         txt_decimals.text = new Result(value).s;
-        AccountManager.settings.calculator.decimals = new Result(value).i;
+        AccountManager.settings.calculator.decimals = (int)Math.Round(value);
         AccountManager.Settings.Save(AccountManager.Settings.Type.calculator, false);
         return;
     }
@@ -481,12 +481,12 @@ public class SettingsManager : MonoBehaviour
     void Update()
     {
         if (settingsScreen.activeSelf)
-            rectangleScreen.aspectRatio = new Result(Screen.width).f / new Result(Screen.height).f;
+            rectangleScreen.aspectRatio = (float)Screen.width / Screen.height;
     }
 
     public void SetAscpectRatio()
     {
-        Screen.SetResolution(new Result(Mathf.Round(Screen.width)).i, new Result(Mathf.Round(Screen.width / 1.777f)).i, false);
+        Screen.SetResolution(Screen.width, (int)Mathf.Round(Screen.width / 1.777f), false);
     }
 
     public void Screen_SetZoom(float value)

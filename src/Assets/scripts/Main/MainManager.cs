@@ -267,8 +267,6 @@ public class MainManager : MonoBehaviour
 
         public void LoadSettings()
         {
-            Settings settings = AccountManager.settings;
-
             SettingsManager settingsManager = FindObjectOfType<SettingsManager>();
 
             settingsManager.SaveUsername(settings.userdata.username);
@@ -328,11 +326,11 @@ public class MainManager : MonoBehaviour
             switch (new Random().Next(0, 2))
             {
                 case 0:
-                    strings.Add(tipp_0[language]); if (permissionState >= 1) { strings.Add(tipp_1[language]); } if (permissionState >= 2) { strings.Add(tipp_2[language]); }
+                    strings.Add(tipp_0[language]); if (permissionState >= (int)PermissionState.school) { strings.Add(tipp_1[language]); } if (permissionState >= (int)PermissionState.klasse) { strings.Add(tipp_2[language]); }
                     preText = "Tipp:";
                     break;
                 case 1:
-                    strings.Add(funfact_0[language]); if (permissionState >= 1) { strings.Add(funfact_1[language]); } if (permissionState >= 2) { strings.Add(funfact_2[language]); }
+                    strings.Add(funfact_0[language]); if (permissionState >= (int)PermissionState.school) { strings.Add(funfact_1[language]); } if (permissionState >= (int)PermissionState.klasse) { strings.Add(funfact_2[language]); }
                     preText = "Fun fact:";
                     break;
             }
